@@ -50,7 +50,9 @@ namespace garvoVo.Logic.ABV.AI
 
         private bool optimizeloopfailsafe = false;
 
-        private string[] templates = new string[]
+        protected const string ActionDelimiter = ";";
+
+        protected string[] templates = new string[]
         {
             "Expansion_l;Structure_-1,2,None;Expansion_l;Structure_-2,1,None;Border_0,1,l/-1,0,b/-1,0,l;Border_-2,2,t/-2,2,l;Border_-2,0,l/-2,0,b;Border_0,1,r/0,2,r/0,2,t",
             "Expansion_l;Border_0,1,l/-1,0,b/-1,0,l/-1,1,l/-1,2,b/-1,2,r/-1,2,t;Expansion_l;Structure_-2,2,Stall;Trog_-1,0/-1,2/-2,2/-2,0;Border_-2,0,b/-2,0,l/-2,1,l"
@@ -162,6 +164,11 @@ namespace garvoVo.Logic.ABV.AI
         {
             Random rand = new Random();
             string template = templates[rand.Next(templates.Length)];
+            CreateGoalsFromTemplate(template, goals);
+        }
+
+        protected void InitializeGoals(List<IABVAIGoal> goals, string template)
+        {
             CreateGoalsFromTemplate(template, goals);
         }
 
@@ -671,7 +678,7 @@ namespace garvoVo.Logic.ABV.AI
         /// The starting field is the one holding any of these home buildings; all template offsets
         /// are measured from it.
         /// </summary>
-        private FarmField GetStartingFarmField(Player player)
+        protected FarmField GetStartingFarmField(Player player)
         {
             foreach (FarmField field in player.Farm.FarmFields.Values)
             {
@@ -894,7 +901,7 @@ namespace garvoVo.Logic.ABV.AI
             }
         }
 
-        public void DoPlaceWorker(Game game, Player player, IABVMessageManager messageManager)
+        public virtual void DoPlaceWorker(Game game, Player player, IABVMessageManager messageManager)
         {
             List<IABVAIGoal> currentgoals;
             if (player.Id == game.PlayerOneID)
@@ -1530,7 +1537,7 @@ namespace garvoVo.Logic.ABV.AI
             return true;
         }
 
-        public void DoPlaceBuilding(Game game, Player player, IABVMessageManager messageManager)
+        public virtual void DoPlaceBuilding(Game game, Player player, IABVMessageManager messageManager)
         {
             List<IABVAIGoal> currentgoals;
             if (player.Id == game.PlayerOneID)
@@ -1613,7 +1620,7 @@ namespace garvoVo.Logic.ABV.AI
             throw new Exception("No field to place building");
         }
 
-        public void DoPlaceBorders(Game game, Player player, IABVMessageManager messageManager)
+        public virtual void DoPlaceBorders(Game game, Player player, IABVMessageManager messageManager)
         {
             List<IABVAIGoal> currentgoals;
             if (player.Id == game.PlayerOneID)
@@ -1665,7 +1672,7 @@ namespace garvoVo.Logic.ABV.AI
             }
         }
 
-        public void DoEarnFarmField(Game game, Player player, IABVMessageManager messageManager)
+        public virtual void DoEarnFarmField(Game game, Player player, IABVMessageManager messageManager)
         {
             List<IABVAIGoal> currentgoals;
             if (player.Id == game.PlayerOneID)
@@ -1951,7 +1958,7 @@ namespace garvoVo.Logic.ABV.AI
             return;
         }
 
-        public void DoChooseSpecialBuilding(Game game, Player player, IABVMessageManager messageManager)
+        public virtual void DoChooseSpecialBuilding(Game game, Player player, IABVMessageManager messageManager)
         {
             List<IABVAIGoal> currentgoals;
             if (player.Id == game.PlayerOneID)
@@ -2012,7 +2019,7 @@ namespace garvoVo.Logic.ABV.AI
             }
         }
 
-        public void DoPlayerEarnChosenAnimal(Game game, Player player, List<AnimalType> animalTypes, IABVMessageManager messageManager)
+        public virtual void DoPlayerEarnChosenAnimal(Game game, Player player, List<AnimalType> animalTypes, IABVMessageManager messageManager)
         {
             int mostanimal = int.MaxValue;
             AnimalType targettype = AnimalType.None;

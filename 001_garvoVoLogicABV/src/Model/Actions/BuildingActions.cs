@@ -1,0 +1,27 @@
+using System;
+using garvoVo.Logic.ABV.Controllers;
+
+namespace garvoVo.Logic.ABV.Model.Actions
+{
+    public class OptionalAction : ActionBase
+    {
+        public override ActionType ActionType { get { return ActionType.Optional; } }
+        public string LocaCode { get; set; }
+
+        public override void Execute(Game game, Player player, IABVMessageManager messageManager)
+        {
+            throw new NotImplementedException();
+        }
+    }
+
+    public class AdditionalReproductionAction : ActionBase
+    {
+        public override ActionType ActionType { get { return ActionType.AdditionalReproduction; } }
+        public Guid PlayerId { get; set; }
+
+        public override void Execute(Game game, Player player, IABVMessageManager messageManager)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
