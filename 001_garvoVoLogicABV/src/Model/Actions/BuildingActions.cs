@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using garvoVo.Logic.ABV.Controllers;
 
 namespace garvoVo.Logic.ABV.Model.Actions
@@ -7,6 +8,8 @@ namespace garvoVo.Logic.ABV.Model.Actions
     {
         public override ActionType ActionType { get { return ActionType.Optional; } }
         public string LocaCode { get; set; }
+        /// <summary>What runs when the player answers yes.</summary>
+        public List<IAction> Actions { get; set; } = new List<IAction>();
 
         public override void Execute(Game game, Player player, IABVMessageManager messageManager)
         {
