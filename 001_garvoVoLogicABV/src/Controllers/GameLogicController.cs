@@ -260,6 +260,8 @@ namespace garvoVo.Logic.ABV.Controllers
             // CurrentRound starts at -1, so the first fill makes it 0. The display shows the round
             // counted from 1.
             game.CurrentRound++;
+            if (game.CurrentRound > 0)
+                game.TurnSteps.Add(new TurnStep());
             messageManager.DisplayFillPhase(game.CurrentRound + 1);
 
             foreach (var kvp in game.ActionFields)
@@ -307,6 +309,8 @@ namespace garvoVo.Logic.ABV.Controllers
             if (game.PlayerRoundDescriptions[requestingPlayer].ActionToComplete != null)
                 throw new Exception("Player has an action he should complete");
 
+            game.PreviousState = GameStateController.Copy(game);
+            game.TurnSteps[game.TurnSteps.Count - 1].Actions.Add(targetType.ToString());
             game.LastWorkerPlacedPlayer = requestingPlayer;
 
             // Clearing before queuing means only this field's actions are in the queue. The first

@@ -98,6 +98,7 @@ namespace garvoVo.Logic.ABV.Model
         public int ScoreValue { get; set; }
         public Dictionary<AnimalType, int> AnimalCapacities { get; set; } = new Dictionary<AnimalType, int>();
         public IAction BuildAction { get; set; }
+        public bool ReplacesWohnhuette { get; set; }
         public List<IAction> OnBuildActions { get; set; } = new List<IAction>();
         public List<IAction> OnTurnActions { get; set; } = new List<IAction>();
         public List<IAction> BeforeReproduction1Actions { get; set; } = new List<IAction>();

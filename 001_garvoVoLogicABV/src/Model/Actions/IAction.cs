@@ -11,7 +11,8 @@ namespace garvoVo.Logic.ABV.Model.Actions
         EarnFarmFields, PlaceFutterTrog, PlaceBuilding, UpgradeStall, ChooseSpecialBuilding, EarnChosenAnimal,
         Optional, AdditionalReproduction, ScorePerRessource, ScorePerNeighbourFieldWithBuilding, ScoreByMinAnimals,
         LostScorePerBuildingInRow, SetMinAnimalToReproduce, AddAnimalCapacitiesToFreeNeighbours,
-        AddActionTimeActionToPlayer, MoveStallOrTrough, PayChosenAnimal, EarnChosenRessource, UpgradeWohnhuette
+        AddActionTimeActionToPlayer, MoveStallOrTrough, PayChosenAnimal, EarnChosenRessource, UpgradeWohnhuette,
+        ScoreByMinRessource
     }
 
     /// <summary>
