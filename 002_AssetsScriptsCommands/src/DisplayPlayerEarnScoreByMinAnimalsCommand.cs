@@ -4,7 +4,6 @@ using Promises;
 using garvoVo.Logic.ABV.Model;
 using garvoVo.Logic.ABV.Controllers;
 using Assets.Scripts.GameScreen;
-using Assets.Scripts.Console;
 
 namespace Assets.Scripts.Commands
 {

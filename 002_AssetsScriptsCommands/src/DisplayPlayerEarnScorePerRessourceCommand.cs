@@ -3,7 +3,6 @@ using Promises;
 using garvoVo.Logic.ABV.Model;
 using Assets.Scripts.GameScreen;
 using garvoVo.Logic.ABV.Controllers;
-using Assets.Scripts.Console;
 
 namespace Assets.Scripts.Commands
 {

@@ -1,10 +1,7 @@
 using garvoVo.BaseLogic.BaseModel;
 using garvoVo.Logic.ABV.Model;
-using ContextObjects;
-using MUFFIN;
 using System.Collections.Generic;
 using Assets.Scripts.AIBehaveRuntime;
-using Assets.Scripts.Configs;
 using garvoVo.Logic.ABV.AI;
 using garvoVo.Logic.ABV.Controllers;
 using Assets.Scripts.GameScreen;

@@ -1,8 +1,5 @@
-using ContextObjects;
 using garvoVo.Logic.ABV.Model;
-using MUFFIN;
 using Assets.Scripts.AIBehaveRuntime;
-using Assets.Scripts.Configs;
 using garvoVo.Logic.ABV.AI;
 using garvoVo.Logic.ABV.Controllers;
 using Assets.Scripts.GameScreen;

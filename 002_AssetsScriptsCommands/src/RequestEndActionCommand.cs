@@ -1,12 +1,8 @@
-using ContextObjects;
-using MUFFIN;
-using AssemblyCSharp;
 using garvoVo.Logic.ABV.Messages.Signals.ToServer;
 using garvoVo.BaseLogic.BaseModel;
 using garvoVo.Logic.ABV.Model;
 using System;
 using Promises;
-using messaging.signals;
 using Assets.Scripts.AIBehaveRuntime;
 using garvoVo.Logic.ABV.AI;
 

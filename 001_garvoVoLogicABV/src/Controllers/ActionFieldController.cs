@@ -43,7 +43,44 @@ namespace garvoVo.Logic.ABV.Controllers
         /// </summary>
         private static List<IAction> CreateFarmFieldActions(ActionFieldType type)
         {
-            return new List<IAction>();
+            switch (type)
+            {
+                case ActionFieldType.Erweitern:
+                    EarnFarmFieldsAction expansion = new EarnFarmFieldsAction();
+                    expansion.Preconditions.Add(new EarnFarmFieldsLeftPrecondition());
+                    return new List<IAction>() { expansion, new PlaceBorderAction() { BordersFromActionField = true, PayDictionary = { { RessourceType.Wood, 1 } }, Repeatable = true } };
+                case ActionFieldType.Zaeune:
+                    PlaceBorderAction fences = new PlaceBorderAction() { PayDictionary = { { RessourceType.Wood, 1 } }, Repeatable = true };
+                    fences.Preconditions.Add(new FreeBorderSpacePrecondition());
+                    fences.Preconditions.Add(new HasRessourcesPrecondition() { Ressources = { { RessourceType.Wood, 1 } } });
+                    return new List<IAction>() { fences };
+                case ActionFieldType.Mauern:
+                    PlaceBorderAction walls = new PlaceBorderAction() { FreeAmount = 2, PayDictionary = { { RessourceType.Stone, 2 } } };
+                    walls.Preconditions.Add(new FreeBorderSpacePrecondition());
+                    return new List<IAction>() { walls };
+                case ActionFieldType.Futtertrog:
+                    PlaceFutterTrogAction troughs = new PlaceFutterTrogAction() { FreeAmount = 1, PayDictionary = { { RessourceType.Wood, 3 } }, Repeatable = true };
+                    troughs.Preconditions.Add(new FreeFutterTrogFieldPrecondition());
+                    return new List<IAction>() { troughs };
+                case ActionFieldType.Stallbau:
+                    PayRessourceAction stallCost = new PayRessourceAction() { PayDictionary = { { RessourceType.Stone, 3 }, { RessourceType.Reed, 1 } } };
+                    stallCost.Preconditions.Add(new HasRessourcesPrecondition() { Ressources = stallCost.PayDictionary });
+                    stallCost.Preconditions.Add(new StallLeftPrecondition());
+                    stallCost.Preconditions.Add(new FreeFieldPrecondition());
+                    return new List<IAction>() { stallCost, new PlaceBuildingAction() { BuildingType = BuildingType.Stall } };
+                case ActionFieldType.Stallungen:
+                    UpgradeStallAction stables = new UpgradeStallAction() { BuildingType = BuildingType.Stallung, Repeatable = true };
+                    stables.Preconditions.Add(new HasStallPrecondition());
+                    stables.Preconditions.Add(new WoodOrStonePrecondition() { Amount = 5 });
+                    return new List<IAction>() { stables };
+                case ActionFieldType.Sondergebaeude1:
+                case ActionFieldType.Sondergebaeude2:
+                    ChooseSpecialBuildingAction special = new ChooseSpecialBuildingAction();
+                    special.Preconditions.Add(new SpecialBuildingAffordablePrecondition());
+                    return new List<IAction>() { special };
+                default:
+                    throw new Exception("Unknown action field " + type);
+            }
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using garvoVo.Logic.ABV.Model;
 using garvoVo.Logic.ABV.Model.Actions;
 using garvoVo.Logic.ABV.Model.Preconditions;
@@ -31,6 +32,7 @@ namespace garvoVo.Logic.ABV.Controllers
 
         private static Building CreateBuilding(BuildingType type)
         {
+            Building building;
             switch (type)
             {
                 case BuildingType.Wohnhuette:
@@ -38,18 +40,46 @@ namespace garvoVo.Logic.ABV.Controllers
                 case BuildingType.Stall:
                     return Create(type, 1, 3, Cost(stone: 3, reed: 1));
                 case BuildingType.Stallung:
-                    return Create(type, 4, 5, Cost());
+                    return Create(type, 4, 5, WoodOrStone(5));
                 case BuildingType.Schutzhuette:
-                    return Create(type, 0, 1, Cost(wood: 2, stone: 1));
+                    building = Create(type, 0, 1, Cost(wood: 2, stone: 1));
+                    building.BuildAction.Preconditions.Add(new FreeFieldPrecondition());
+                    building.OnBuildActions.Add(new EarnChosenAnimalAction() { AnimalTypes = { AnimalType.Sheep, AnimalType.Pig, AnimalType.Cow, AnimalType.Horse } });
+                    return building;
                 case BuildingType.Lagerstaette:
-                    return Create(type, 0, 0, Cost(wood: 2, reed: 1));
+                    building = WithScoreAction(Create(type, 0, 0, Cost(wood: 2, reed: 1)), new ScorePerRessourceAction() { ScorePerRessource = 0.5f });
+                    building.ReplacesWohnhuette = true;
+                    return building;
                 case BuildingType.Liegestallung:
-                    return Create(type, 2, 5, Cost());
+                    building = Create(type, 2, 5, WoodOrStone(3));
+                    building.BuildAction.Preconditions.Add(new HasStallPrecondition());
+                    building.OnStall = true;
+                    building.OnBuildActions.Add(new EarnChosenAnimalAction() { AnimalTypes = { AnimalType.Cow, AnimalType.Horse } });
+                    return building;
                 case BuildingType.ZimmerHaus:
-                    return Create(type, 5, 2, Cost(wood: 3, stone: 2, reed: 1));
+                    building = Create(type, 5, 2, Cost(wood: 3, stone: 2, reed: 1));
+                    building.BuildAction.Preconditions.Add(new FreeFieldPrecondition() { BesideWohnhuette = true });
+                    building.OnBuildActions.Add(new AddWorkerAction());
+                    return building;
                 default:
                     return CreateSpecialBuilding(type);
             }
+        }
+
+        /// <summary>
+        /// The player can pay the building and it has its place: the Wohnhuette for a building that
+        /// replaces it, a stall for one built on a stall, else a field without building.
+        /// </summary>
+        public static bool CanBuild(Game game, Player player, BuildingType type)
+        {
+            Building building = game.AllBuildings[type];
+            if (!building.BuildAction.Preconditions.All(p => PreconditionController.EvaluatePrecondition(p, game, player, player.Id == game.PlayerOneID)))
+                return false;
+            if (building.ReplacesWohnhuette)
+                return player.Farm.Buildings.ContainsKey(BuildingType.Wohnhuette);
+            if (building.OnStall)
+                return new HasStallPrecondition().Evaluate(game, player);
+            return new FreeFieldPrecondition() { BesideWohnhuette = type == BuildingType.ZimmerHaus }.Evaluate(game, player);
         }
 
         /// <summary>A building that holds the given number of animals of any kind.</summary>
@@ -59,6 +89,14 @@ namespace garvoVo.Logic.ABV.Controllers
             if (capacity > 0)
                 building.AnimalCapacities[AnimalType.Any] = capacity;
             return building;
+        }
+
+        /// <summary>Paying the amount in wood or in stone, allowed only while the player holds it.</summary>
+        private static PayWoodStoneAction WoodOrStone(int amount)
+        {
+            PayWoodStoneAction pay = new PayWoodStoneAction() { Amount = amount };
+            pay.Preconditions.Add(new WoodOrStonePrecondition() { Amount = amount });
+            return pay;
         }
 
         /// <summary>Paying the goods, allowed only while the player holds them.</summary>

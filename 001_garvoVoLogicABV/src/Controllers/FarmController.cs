@@ -67,6 +67,17 @@ namespace garvoVo.Logic.ABV.Controllers
             field.FarmFieldBorders[side] = border.Id;
         }
 
+        /// <summary>The field of the Wohnhuette, or of the building that replaced it.</summary>
+        public static FarmField HomeField(Game game, Farm farm)
+        {
+            foreach (var building in farm.Buildings)
+            {
+                if (building.Key == BuildingType.Wohnhuette || game.AllBuildings[building.Key].ReplacesWohnhuette)
+                    return farm.FarmFields[building.Value];
+            }
+            return null;
+        }
+
         /// <summary>
         /// Finds the pastures anew (fields without a building that borders close off from the
         /// farm's edge) and sets every field's capacity.
@@ -130,13 +141,18 @@ namespace garvoVo.Logic.ABV.Controllers
             }
         }
 
-        /// <summary>A field outside pastures without a building holds one animal with a trough, else none.</summary>
+        /// <summary>
+        /// A field outside pastures without a building holds one animal with a trough, else none;
+        /// without a trough but beside the Gestuet it holds two horses.
+        /// </summary>
         public static void CalculateOpenFieldCapacity(Farm farm, int fieldId)
         {
             FarmField field = farm.FarmFields[fieldId];
             field.AnimalCapacities.Clear();
             if (field.FutterTrog)
                 field.AnimalCapacities[AnimalType.Any] = 1;
+            else if (field.FarmFieldBorders.Values.Select(b => farm.FarmFieldBorders[b].GetOtherFarmField(field, farm.FarmFields)).Any(f => f != null && f.Building == BuildingType.Gestuet))
+                field.AnimalCapacities[AnimalType.Horse] = 2;
             KeepPresentAnimal(field);
         }
 

@@ -97,6 +97,14 @@ namespace garvoVo.Logic.ABV.Controllers
             return payDictionary.All(p => player.Farm.RessourcePool.Ressources[p.Key] >= p.Value * times);
         }
 
+        /// <summary>How many times the player can pay the price; a price of nothing can't be paid.</summary>
+        public static int TimesAffordable(Player player, Dictionary<RessourceType, int> payDictionary)
+        {
+            if (payDictionary.Count == 0)
+                return 0;
+            return payDictionary.Min(p => player.Farm.RessourcePool.Ressources[p.Key] / p.Value);
+        }
+
         public static void Pay(Player player, Dictionary<RessourceType, int> payDictionary, int times = 1)
         {
             if (!CanPay(player, payDictionary, times))

@@ -99,6 +99,8 @@ namespace garvoVo.Logic.ABV.Model
         public Dictionary<AnimalType, int> AnimalCapacities { get; set; } = new Dictionary<AnimalType, int>();
         public IAction BuildAction { get; set; }
         public bool ReplacesWohnhuette { get; set; }
+        /// <summary>Built on a stall, whose tile goes back to the supply.</summary>
+        public bool OnStall { get; set; }
         public List<IAction> OnBuildActions { get; set; } = new List<IAction>();
         public List<IAction> OnTurnActions { get; set; } = new List<IAction>();
         public List<IAction> BeforeReproduction1Actions { get; set; } = new List<IAction>();

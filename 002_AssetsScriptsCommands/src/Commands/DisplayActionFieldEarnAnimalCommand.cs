@@ -1,7 +1,6 @@
 using System;
 using Promises;
 using garvoVo.Logic.ABV.Model;
-using Assets.Scripts.GameScreen;
 using UnityEngine;
 
 namespace Assets.Scripts.Commands
@@ -27,9 +26,7 @@ namespace Assets.Scripts.Commands
             var def = new Deferred<Exception>();
             try
             {
-                var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data;
                 Debug.Log(target + " gets " + amount + " " + animalType);
-                zfMonoBehaviourSingleton<DorfManager>._.UpdateInfo(game);
                 def.Resolve();
             }
             catch (Exception e)

@@ -2,7 +2,6 @@ using System;
 using Promises;
 using garvoVo.Logic.ABV.Model;
 using garvoVo.Logic.ABV.Model.Actions;
-using Assets.Scripts.GameScreen;
 using UnityEngine;
 
 namespace Assets.Scripts.Commands
@@ -28,7 +27,6 @@ namespace Assets.Scripts.Commands
             {
                 var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data;
                 Debug.Log(game.Players[playerId].Name + " gains the additional action " + ((newAction as OptionalAction)?.LocaCode ?? newAction.ActionType.ToString()));
-                MainGameScreenManager._.UpdateHUDInfos(true);
                 def.Resolve();
             }
             catch (Exception e)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Promises;
 using garvoVo.Logic.ABV.Model;
-using Assets.Scripts.GameScreen;
 using UnityEngine;
 
 namespace Assets.Scripts.Commands
@@ -29,7 +28,6 @@ namespace Assets.Scripts.Commands
             {
                 var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data;
                 Debug.Log(game.Players[playerId].Name + " gains room on fields " + string.Join("; ", changedfieldsdict.Select(f => f.Key + ": " + string.Join(", ", f.Value.Where(kv => kv.Value != 0).Select(kv => kv.Value + " " + kv.Key)))));
-                MainGameScreenManager._.UpdateHUDInfos(true);
                 def.Resolve();
             }
             catch (Exception e)

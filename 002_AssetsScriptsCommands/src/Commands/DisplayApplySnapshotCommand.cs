@@ -3,7 +3,6 @@ using System.Linq;
 using Promises;
 using garvoVo.Logic.ABV.Model;
 using garvoVo.Logic.ABV.Messages.Messages;
-using Assets.Scripts.GameScreen;
 using UnityEngine;
 
 namespace Assets.Scripts.Commands

@@ -1,7 +1,6 @@
 using System;
 using Promises;
 using garvoVo.Logic.ABV.Model;
-using Assets.Scripts.GameScreen;
 using UnityEngine;
 
 namespace Assets.Scripts.Commands
@@ -27,8 +26,6 @@ namespace Assets.Scripts.Commands
             {
                 var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data;
                 Debug.Log(game.Players[playerId].Name + " chooses " + selectedbuilding);
-                MainGameScreenManager._.UpdateHUDInfos(true);
-                zfMonoBehaviourSingleton<DorfManager>._.UpdateInfo(game);
                 def.Resolve();
             }
             catch (Exception e)

@@ -1,7 +1,6 @@
 using System;
 using Promises;
 using garvoVo.Logic.ABV.Model;
-using Assets.Scripts.GameScreen;
 using UnityEngine;
 
 namespace Assets.Scripts.Commands
@@ -25,7 +24,6 @@ namespace Assets.Scripts.Commands
             {
                 var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data;
                 Debug.Log(game.Players[newStartPlayer].Name + " becomes start player");
-                MainGameScreenManager._.UpdateHUDInfos(true);
                 def.Resolve();
             }
             catch (Exception e)

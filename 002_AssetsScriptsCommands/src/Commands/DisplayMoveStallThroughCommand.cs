@@ -1,7 +1,6 @@
 using System;
 using Promises;
 using garvoVo.Logic.ABV.Model;
-using Assets.Scripts.GameScreen;
 using UnityEngine;
 
 namespace Assets.Scripts.Commands
@@ -31,7 +30,6 @@ namespace Assets.Scripts.Commands
             {
                 var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data;
                 Debug.Log(game.Players[playerId].Name + " moves a " + (answer ? "trough" : "stall") + " from field " + fromId + " to field " + toId);
-                MainGameScreenManager._.UpdateHUDInfos(true);
                 def.Resolve();
             }
             catch (Exception e)

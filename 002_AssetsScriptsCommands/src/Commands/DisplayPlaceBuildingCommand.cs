@@ -30,7 +30,6 @@ namespace Assets.Scripts.Commands
                 var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data;
                 Debug.Log(game.Players[playerId].Name + " builds " + buildingType + " on field " + selectedFarmField);
                 MainGameScreenManager._.UpdateHUDInfos(true);
-                zfMonoBehaviourSingleton<DorfManager>._.UpdateInfo(game);
                 def.Resolve();
             }
             catch (Exception e)

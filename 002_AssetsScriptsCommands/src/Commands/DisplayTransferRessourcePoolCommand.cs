@@ -29,7 +29,9 @@ namespace Assets.Scripts.Commands
             try
             {
                 var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data;
-                Debug.Log(game.Players[toPlayer].Name + " takes " + string.Join(", ", transferedRessources.Ressources.Where(kv => kv.Value != 0).Select(kv => kv.Value + " " + kv.Key)) + " " + string.Join(", ", transferedRessources.Animals.Where(kv => kv.Value != 0).Select(kv => kv.Value + " " + kv.Key)) + " from " + fromField);
+                var goods = transferedRessources.Ressources.Where(kv => kv.Value != 0).Select(kv => kv.Value + " " + kv.Key)
+                    .Concat(transferedRessources.Animals.Where(kv => kv.Value != 0).Select(kv => kv.Value + " " + kv.Key));
+                Debug.Log(game.Players[toPlayer].Name + " takes " + string.Join(", ", goods) + " from " + fromField);
                 MainGameScreenManager._.UpdateHUDInfos(true);
                 zfMonoBehaviourSingleton<DorfManager>._.UpdateInfo(game);
                 def.Resolve();

@@ -20,10 +20,8 @@ namespace Assets.Scripts.Commands
             var def = new Deferred<Exception>();
             try
             {
-                var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data;
-                Debug.Log("Round " + (game.CurrentRound + 1) + " ended");
+                Debug.Log("Round ended");
                 MainGameScreenManager._.UpdateHUDInfos(true);
-                zfMonoBehaviourSingleton<DorfManager>._.UpdateInfo(game);
                 def.Resolve();
             }
             catch (Exception e)

@@ -1,5 +1,4 @@
 using garvoVo.Logic.ABV.Model;
-using garvoVo.Logic.ABV.Model.Buildings;
 using Assets.Scripts.GameScreen;
 using garvoVo.Logic.ABV.Controllers;
 using garvoVo.BaseLogic.Controllers;

@@ -1,6 +1,5 @@
 using garvoVo.Logic.ABV.Model;
 using System;
-using Assets.Scripts.garvoVoIdentity;
 using garvoVo.BaseLogic.BaseModel;
 using garvoVo.BaseLogic.Model;
 using garvoVo.Logic.ABV.Controllers;

@@ -318,7 +318,7 @@ namespace garvoVo.Logic.ABV.Model.Actions
         }
     }
 
-    public static class FarmFieldNeighbours
+    internal static class FarmFieldNeighbours
     {
         /// <summary>The fields beside this one, up to four.</summary>
         public static IEnumerable<FarmField> Neighbours(this FarmField field, Farm farm)

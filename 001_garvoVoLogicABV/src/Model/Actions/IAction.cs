@@ -12,7 +12,7 @@ namespace garvoVo.Logic.ABV.Model.Actions
         Optional, AdditionalReproduction, ScorePerRessource, ScorePerNeighbourFieldWithBuilding, ScoreByMinAnimals,
         LostScorePerBuildingInRow, SetMinAnimalToReproduce, AddAnimalCapacitiesToFreeNeighbours,
         AddActionTimeActionToPlayer, MoveStallOrTrough, PayChosenAnimal, EarnChosenRessource, UpgradeWohnhuette,
-        ScoreByMinRessource
+        ScoreByMinRessource, AddWorker
     }
 
     /// <summary>

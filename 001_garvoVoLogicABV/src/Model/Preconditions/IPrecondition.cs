@@ -7,7 +7,7 @@ namespace garvoVo.Logic.ABV.Model.Preconditions
     {
         HasRessources, FreeBorderSpace, FreeFutterTrogField, RowEmptySpace, EarnFarmFieldsLeft, StallLeft,
         FreeField, HasStall, StallOrStallungen, SpecialBuildingAffordable, RoundRange, HasAnimals, AnimalBorn,
-        LastRound
+        LastRound, WoodOrStone
     }
 
     public interface IPrecondition

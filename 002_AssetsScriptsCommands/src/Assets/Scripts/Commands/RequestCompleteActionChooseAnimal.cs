@@ -1,16 +1,12 @@
-using ContextObjects;
 using garvoVo.BaseLogic.BaseModel;
 using garvoVo.Logic.ABV.Messages.Signals.ToServer;
 using garvoVo.Logic.ABV.Model;
-using MUFFIN;
 using Promises;
-using messaging.signals;
 using System;
-using AssemblyCSharp;
 using Assets.Scripts.AIBehaveRuntime;
 using garvoVo.Logic.ABV.AI;
 
-namespace Assets.Scripts.Commands.Assets.Scripts.Commands
+namespace Assets.Scripts.Commands
 {
     /// <summary>
     /// Sends the player's animal choice to the server when online, or resolves at once offline. In

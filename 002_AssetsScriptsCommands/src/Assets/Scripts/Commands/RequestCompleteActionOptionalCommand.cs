@@ -1,14 +1,11 @@
-using ContextObjects;
-using MUFFIN;
 using System;
 using garvoVo.Logic.ABV.Messages.Signals.ToServer;
 using garvoVo.Logic.ABV.Model;
 using Promises;
-using messaging.signals;
 using Assets.Scripts.AIBehaveRuntime;
 using garvoVo.Logic.ABV.AI;
 
-namespace Assets.Scripts.Commands.Assets.Scripts.Commands
+namespace Assets.Scripts.Commands
 {
     /// <summary>
     /// Sends a yes/no answer to an optional step to the server when online, or resolves at once

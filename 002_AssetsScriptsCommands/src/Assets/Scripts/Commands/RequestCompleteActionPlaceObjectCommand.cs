@@ -1,14 +1,11 @@
-using ContextObjects;
-using MUFFIN;
 using System;
 using garvoVo.Logic.ABV.Messages.Signals.ToServer;
 using System.Collections.Generic;
 using Promises;
-using messaging.signals;
 using Assets.Scripts.AIBehaveRuntime;
 using garvoVo.Logic.ABV.AI;
 
-namespace Assets.Scripts.Commands.Assets.Scripts.Commands
+namespace Assets.Scripts.Commands
 {
     /// <summary>
     /// Sends the ids of the objects chosen for placement to the server when online, or resolves at

@@ -1,13 +1,10 @@
-using ContextObjects;
-using MUFFIN;
 using System;
 using garvoVo.Logic.ABV.Messages.Signals.ToServer;
 using Promises;
-using messaging.signals;
 using Assets.Scripts.AIBehaveRuntime;
 using garvoVo.Logic.ABV.AI;
 
-namespace Assets.Scripts.Commands.Assets.Scripts.Commands
+namespace Assets.Scripts.Commands
 {
     /// <summary>
     /// Sends a stall or trough move, given as from-id and to-id, to the server when online, or

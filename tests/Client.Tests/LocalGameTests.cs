@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using Assets.Scripts.AIBehaveRuntime;
+using Assets.Scripts.Commands;
+using Assets.Scripts.GameScreen;
+using garvoVo.Logic.ABV.Model;
+using Promises;
+using Xunit;
+using static Client.Tests.Scene;
+
+namespace Client.Tests
+{
+    public class LocalGameTests
+    {
+        /// <summary>Runs what a test hands it as one queued command, as a screen button's handler would.</summary>
+        class Step : ICommand
+        {
+            readonly Action action;
+            public Step(Action action) { this.action = action; }
+            public Promise<Exception> Execute()
+            {
+                var def = new Deferred<Exception>();
+                action();
+                def.Resolve();
+                return def.Promise();
+            }
+        }
+
+        static void AssertEndShown(Game game, DisplayEndGameCommand before)
+        {
+            var end = DisplayEndGameCommand.Last;
+            Assert.NotSame(before, end);
+            Assert.True(game.MetaGameInfos.GameEnded);
+            Assert.Equal(game.Players[P1].Score, end.TotalPlayer1Score);
+            Assert.Equal(game.Players[P2].Score, end.TotalPlayer2Score);
+            Assert.Contains(end.WinnerId, new[] { P1, P2 });
+        }
+
+        [Fact]
+        public void TwoAIsPlayALocalGameToTheEndScreen()
+        {
+            Reset();
+            var before = DisplayEndGameCommand.Last;
+            var game = StartLocalGame(new[] { P1, P2 }, new Guid[0]);
+            AssertEndShown(game, before);
+            Assert.Equal(game.FinalRoundIndex, game.CurrentRound);
+        }
+
+        [Fact]
+        public void AlwaysAIPlaysTheLocalSeats()
+        {
+            Reset();
+            AIHolder.Instance.AlwaysAI = true;
+            var before = DisplayEndGameCommand.Last;
+            var game = StartLocalGame(new Guid[0], new[] { P1, P2 });
+            AssertEndShown(game, before);
+        }
+
+        [Fact]
+        public void AHumanPlacesAWorkerAndChoosesTheSideOfTheNewColumn()
+        {
+            Reset();
+            var game = StartLocalGame(new[] { P2 }, new[] { P1 });
+            var screen = MainGameScreenManager._;
+            Assert.Equal(new ScreenChoice(P1, "PlaceWorker", "choose an action field"), screen.PendingChoice);
+            int fields = game.Players[P1].Farm.FarmFields.Count;
+
+            MessageManager._.RequestPlaceWorker(P1, ActionFieldType.Erweitern);
+            Assert.Equal("EarnFarmField", screen.PendingChoice.Name);
+            Assert.Equal(P1, screen.PendingChoice.PlayerId);
+
+            MessageManager._.RequestCompleteActionDirection(P1, BorderDirection.Right);
+            Assert.Equal(fields + 3, game.Players[P1].Farm.FarmFields.Count);
+            Assert.Equal(2, game.Players[P1].ActionsLeft);
+            Assert.NotEqual("EarnFarmField", screen.PendingChoice.Name);
+        }
+
+        [Fact]
+        public void ARefusedMoveIsLoggedAndTheQueueGoesOn()
+        {
+            Reset();
+            var game = StartLocalGame(new[] { P2 }, new[] { P1 });
+            int wood = game.Players[P1].Farm.RessourcePool.Ressources[RessourceType.Wood];
+            var ran = new List<string>();
+
+            MessageManager._.TryDisplay(new Step(() =>
+            {
+                MessageManager._.RequestPlaceWorker(P2, ActionFieldType.Holz3);
+                MessageManager._.TryDisplay(new Step(() => throw new InvalidOperationException("broken command")));
+                MessageManager._.RequestPlaceWorker(P1, ActionFieldType.Holz3);
+                MessageManager._.TryDisplay(new Step(() => ran.Add("last")));
+            }));
+
+            Assert.Equal(P1, game.ActionFields[ActionFieldType.Holz3].OccupiedBy);
+            Assert.Equal(wood + 3, game.Players[P1].Farm.RessourcePool.Ressources[RessourceType.Wood]);
+            Assert.Equal(new[] { "last" }, ran);
+        }
+    }
+}
