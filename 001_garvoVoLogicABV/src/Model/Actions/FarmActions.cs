@@ -48,8 +48,9 @@ namespace garvoVo.Logic.ABV.Model.Actions
             List<int> ids = description.SelectedObjIDs.Distinct().ToList();
             if (ids.Any(id => !player.Farm.FarmFieldBorders.ContainsKey(id) || player.Farm.FarmFieldBorders[id].Occupied))
                 throw new Exception("Borders " + string.Join(", ", ids) + " can't be placed");
-            // The AI answers Erweitern with a whole border goal: what its free borders and wood don't cover stays unbuilt.
-            if (BordersFromActionField)
+            // A repeatable action builds as many as the player can: the answer is built as far as
+            // the free ones and his goods reach (the AI answers with whole goals).
+            if (Repeatable)
                 ids = ids.Take(FreeAmount + PlayerController.TimesAffordable(player, PayDictionary)).ToList();
             int paid = Math.Max(0, ids.Count - FreeAmount);
             if (paid > PlayerController.TimesAffordable(player, PayDictionary))
@@ -111,9 +112,12 @@ namespace garvoVo.Logic.ABV.Model.Actions
         {
             ActiveRoundDescription description = game.PlayerRoundDescriptions[player.Id];
             List<int> ids = description.SelectedObjIDs.Distinct().ToList();
-            if (ids.Count > game.FutterTrogLeft ||
-                ids.Any(id => !player.Farm.FarmFields.ContainsKey(id) || player.Farm.FarmFields[id].FutterTrog))
+            if (ids.Any(id => !player.Farm.FarmFields.ContainsKey(id) || player.Farm.FarmFields[id].FutterTrog))
                 throw new Exception("Troughs on " + string.Join(", ", ids) + " can't be placed");
+            if (Repeatable)
+                ids = ids.Take(FreeAmount + PlayerController.TimesAffordable(player, PayDictionary)).ToList();
+            if (ids.Count > game.FutterTrogLeft)
+                throw new Exception("Only " + game.FutterTrogLeft + " troughs are left");
             int paid = Math.Max(0, ids.Count - FreeAmount);
             if (paid > PlayerController.TimesAffordable(player, PayDictionary))
                 throw new Exception("Player can't pay " + paid + " troughs");

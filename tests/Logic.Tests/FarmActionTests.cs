@@ -1,0 +1,456 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using garvoVo.Logic.ABV.AI;
+using garvoVo.Logic.ABV.Controllers;
+using garvoVo.Logic.ABV.Model;
+using garvoVo.Logic.ABV.Model.Preconditions;
+using Xunit;
+
+namespace Logic.Tests
+{
+    public class FarmActionTests
+    {
+        private static void Give(Player player, int wood = 0, int stone = 0, int reed = 0)
+        {
+            player.Farm.RessourcePool.Ressources[RessourceType.Wood] += wood;
+            player.Farm.RessourcePool.Ressources[RessourceType.Stone] += stone;
+            player.Farm.RessourcePool.Ressources[RessourceType.Reed] += reed;
+        }
+
+        private static int Goods(Player player, RessourceType ressource) => player.Farm.RessourcePool.Ressources[ressource];
+
+        private static FarmField Field(Player player, int x, int y) => player.Farm.FarmFields.Values.Single(f => f.X == x && f.Y == y);
+
+        private static int Border(Player player, int x, int y, BorderDirection side) => Field(player, x, y).FarmFieldBorders[side];
+
+        private static int[] AllBorders(Player player, int x, int y) => Field(player, x, y).FarmFieldBorders.Values.ToArray();
+
+        private static void Place(Game game, IABVMessageManager mm, params int[] ids) =>
+            GameLogicController.CompleteActionPlaceObjects(game, game.CurrentPlayer, ids.ToList(), mm);
+
+        private static IAction Pending(Game game) => game.PlayerRoundDescriptions[game.CurrentPlayer].ActionToComplete;
+
+        /// <summary>Ends the current player's action and lets the other one take wood.</summary>
+        private static void Pass(Game game, IABVMessageManager mm)
+        {
+            GameLogicController.EndAction(game, game.CurrentPlayer, mm);
+            Guid other = game.CurrentPlayer;
+            GameLogicController.PlaceWorker(game, game.ActionFields.First(f => f.Value.OccupiedBy == Guid.Empty && f.Value.OnUseAction[0] is TakeRessourcePoolAction).Key, other, mm);
+            GameLogicController.EndAction(game, other, mm);
+        }
+
+        private static FarmField BuildStall(Game game, IABVMessageManager mm, Player player, int x, int y)
+        {
+            Give(player, stone: 3, reed: 1);
+            GameLogicController.PlaceWorker(game, ActionFieldType.Stallbau, player.Id, mm);
+            Place(game, mm, Field(player, x, y).Id);
+            return Field(player, x, y);
+        }
+
+        [Fact]
+        public void ZaeuneTakesAWoodPerBorderAndAsksAgainUntilDone()
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            Give(one, wood: 3);
+            GameLogicController.PlaceWorker(game, ActionFieldType.Zaeune, one.Id, mm);
+            object[] ask = log.Last("InteractionPlaceBorder");
+            Assert.Equal(3, ask[0]);
+            Assert.Equal(1, ((Dictionary<RessourceType, int>)ask[1])[RessourceType.Wood]);
+            Assert.Equal(new object[] { one.Id, 0 }, ask.Skip(2));
+
+            Place(game, mm, Border(one, 1, 2, BorderDirection.Top), Border(one, 1, 2, BorderDirection.Right));
+            Assert.Equal(1, Goods(one, RessourceType.Wood));
+            Assert.True(one.Farm.FarmFieldBorders[Border(one, 1, 2, BorderDirection.Top)].Occupied);
+            Assert.Equal(2, ((List<int>)log.Last("DisplayPlaceBorders")[1]).Count);
+            Assert.Equal(2, log.Count("InteractionPlaceBorder"));
+            Assert.Equal(0, log.Count("DisplayActionDone"));
+
+            GameLogicController.CompleteActionDone(game, one.Id, mm);
+            Assert.Null(Pending(game));
+            Assert.Equal(1, log.Count("DisplayActionDone"));
+        }
+
+        [Fact]
+        public void EnclosedFieldsBecomeAPastureAndTroughsRaiseCapacity()
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            Give(one, wood: 7);
+            int pastures = game.NextPastureIndex;
+            GameLogicController.PlaceWorker(game, ActionFieldType.Zaeune, one.Id, mm);
+            Place(game, mm, AllBorders(one, 1, 2));
+            GameLogicController.CompleteActionDone(game, one.Id, mm);
+
+            FarmField enclosed = Field(one, 1, 2);
+            Pasture pasture = one.Farm.Pastures[enclosed.PastureId];
+            Assert.Equal(new List<int>() { enclosed.Id }, pasture.FarmFields);
+            Assert.Equal(pastures + 1, game.NextPastureIndex);
+            Assert.Equal(2, enclosed.AnimalCapacities[AnimalType.Any]);
+            Assert.Empty(Field(one, 1, 1).AnimalCapacities);
+
+            Pass(game, mm);
+            GameLogicController.PlaceWorker(game, ActionFieldType.Futtertrog, one.Id, mm);
+            Place(game, mm, enclosed.Id, Field(one, 1, 1).Id);
+            Assert.Equal(4, enclosed.AnimalCapacities[AnimalType.Any]);
+            Assert.Equal(1, Field(one, 1, 1).AnimalCapacities[AnimalType.Any]);
+            Assert.Equal(0, Goods(one, RessourceType.Wood));
+            Assert.Equal(8, game.FutterTrogLeft);
+        }
+
+        [Theory]
+        [InlineData(1, 0, true)]
+        [InlineData(2, 0, false)]
+        [InlineData(3, 2, false)]
+        [InlineData(4, 4, false)]
+        public void MauernPlacesTwoBordersFreeAndFurtherOnesForTwoStone(int borders, int stonePaid, bool pending)
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            Give(one, stone: 4);
+            GameLogicController.PlaceWorker(game, ActionFieldType.Mauern, one.Id, mm);
+            Assert.Equal(new object[] { 4, one.Id, 2 }, new[] { log.Last("InteractionPlaceBorder")[0], log.Last("InteractionPlaceBorder")[2], log.Last("InteractionPlaceBorder")[3] });
+
+            Place(game, mm, AllBorders(one, 1, 2).Take(borders).ToArray());
+            Assert.Equal(4 - stonePaid, Goods(one, RessourceType.Stone));
+            Assert.Equal(borders, one.Farm.FarmFieldBorders.Values.Count(b => b.Occupied));
+            Assert.Equal(pending, Pending(game) != null);
+            Assert.Equal(stonePaid > 0 ? 1 : 0, log.Count("DisplayPayRessource"));
+            if (pending)
+                GameLogicController.CompleteActionDone(game, one.Id, mm);
+            Assert.Equal(1, log.Count("DisplayActionDone"));
+        }
+
+        [Theory]
+        [InlineData(ActionFieldType.Zaeune)]
+        [InlineData(ActionFieldType.Mauern)]
+        [InlineData(ActionFieldType.Futtertrog)]
+        [InlineData(ActionFieldType.Stallungen)]
+        public void DoneEndsAnActionWithoutBuilding(ActionFieldType type)
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            Give(one, wood: 5);
+            if (type == ActionFieldType.Stallungen)
+            {
+                BuildStall(game, mm, one, 1, 2);
+                Pass(game, mm);
+            }
+            GameLogicController.PlaceWorker(game, type, one.Id, mm);
+            GameLogicController.CompleteActionDone(game, one.Id, mm);
+
+            Assert.Null(Pending(game));
+            Assert.Equal(type == ActionFieldType.Stallungen ? 2 : 1, log.Count("DisplayActionDone"));
+            Assert.Equal(5, Goods(one, RessourceType.Wood));
+            Assert.DoesNotContain(one.Farm.FarmFieldBorders.Values, b => b.Occupied);
+            Assert.DoesNotContain(one.Farm.FarmFields.Values, f => f.FutterTrog || f.Building == BuildingType.Stallung);
+        }
+
+        [Theory]
+        [InlineData("unknown")]
+        [InlineData("other player's")]
+        [InlineData("occupied")]
+        public void BordersThatArentFreeOnTheFarmAreRefused(string which)
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            GameLogicController.PlaceWorker(game, ActionFieldType.Mauern, one.Id, mm);
+            Place(game, mm, Border(one, 1, 2, BorderDirection.Top));
+            int id = which == "unknown" ? 99999 : which == "occupied" ? Border(one, 1, 2, BorderDirection.Top) : Border(game.Two(), 1, 2, BorderDirection.Right);
+
+            Assert.Throws<Exception>(() => Place(game, mm, Border(one, 1, 2, BorderDirection.Right), id));
+            Assert.False(one.Farm.FarmFieldBorders[Border(one, 1, 2, BorderDirection.Right)].Occupied);
+            Place(game, mm, Border(one, 1, 2, BorderDirection.Right));
+            Assert.Equal(2, one.Farm.FarmFieldBorders.Values.Count(b => b.Occupied));
+        }
+
+        [Fact]
+        public void CostsAreRefusedWithoutGoods()
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            Assert.Throws<Exception>(() => GameLogicController.PlaceWorker(game, ActionFieldType.Stallbau, one.Id, mm));
+            Assert.Throws<Exception>(() => GameLogicController.PlaceWorker(game, ActionFieldType.Zaeune, one.Id, mm));
+            Assert.Throws<Exception>(() => GameLogicController.PlaceWorker(game, ActionFieldType.Sondergebaeude1, one.Id, mm));
+
+            // A third wall needs two stone; the refused answer changes nothing.
+            GameLogicController.PlaceWorker(game, ActionFieldType.Mauern, one.Id, mm);
+            Assert.Throws<Exception>(() => Place(game, mm, AllBorders(one, 1, 2).Take(3).ToArray()));
+            Assert.DoesNotContain(one.Farm.FarmFieldBorders.Values, b => b.Occupied);
+            Place(game, mm, AllBorders(one, 1, 2).Take(2).ToArray());
+            Pass(game, mm);
+
+            // Fences and troughs are built as far as the goods reach.
+            Give(one, wood: 2);
+            GameLogicController.PlaceWorker(game, ActionFieldType.Zaeune, one.Id, mm);
+            Place(game, mm, AllBorders(one, 1, 0).Take(3).ToArray());
+            Assert.Equal(4, one.Farm.FarmFieldBorders.Values.Count(b => b.Occupied));
+            Assert.Equal(0, Goods(one, RessourceType.Wood));
+            Assert.Null(Pending(game));
+            Pass(game, mm);
+            GameLogicController.PlaceWorker(game, ActionFieldType.Futtertrog, one.Id, mm);
+            Place(game, mm, Field(one, 1, 0).Id, Field(one, 1, 1).Id);
+            Assert.Equal(new[] { true, false }, new[] { Field(one, 1, 0).FutterTrog, Field(one, 1, 1).FutterTrog });
+            Assert.Throws<Exception>(() => Place(game, mm, Field(one, 1, 0).Id));
+        }
+
+        [Fact]
+        public void ErweiternAddsAColumnAndPlacesTheFieldsBordersFree()
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            GameLogicController.PlaceWorker(game, ActionFieldType.Erweitern, one.Id, mm);
+            Assert.Equal(1, log.Count("InteractionEarnFarmFields"));
+            Assert.Throws<Exception>(() => GameLogicController.CompleteActionChooseDirection(game, one.Id, BorderDirection.Top, mm));
+            GameLogicController.CompleteActionChooseDirection(game, one.Id, BorderDirection.Left, mm);
+
+            Assert.Equal(9, one.Farm.FarmFields.Count);
+            Assert.Equal(3, game.EarnFarmFieldsLeft);
+            Assert.Equal(new object[] { one.Id, BorderDirection.Left, Field(one, -1, 2).Id }, log.Last("DisplayPlayerEarnFarmFieldsAction"));
+            Assert.NotNull(Field(one, 0, 0).LeftNeighbour(one.Farm));
+            Assert.Equal(0, game.ActionFields[ActionFieldType.Erweitern].Borders);
+            Assert.Equal(1, log.Last("InteractionPlaceBorder")[3]);
+
+            Place(game, mm, Border(one, -1, 0, BorderDirection.Left));
+            Assert.True(one.Farm.FarmFieldBorders[Border(one, -1, 0, BorderDirection.Left)].Occupied);
+            Assert.NotNull(Pending(game));
+            GameLogicController.CompleteActionDone(game, one.Id, mm);
+            Assert.Equal(1, log.Count("DisplayActionDone"));
+        }
+
+        [Fact]
+        public void FutterTrogPlacesTheFirstFreeAndFurtherOnesForThreeWood()
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            Give(one, wood: 3);
+            GameLogicController.PlaceWorker(game, ActionFieldType.Futtertrog, one.Id, mm);
+            Assert.Equal(new object[] { 2, one.Id, 1 }, new[] { log.Last("InteractionPlaceFutterTrog")[0], log.Last("InteractionPlaceFutterTrog")[2], log.Last("InteractionPlaceFutterTrog")[3] });
+
+            Place(game, mm, Field(one, 1, 1).Id);
+            Assert.Equal(3, Goods(one, RessourceType.Wood));
+            Assert.Equal(new object[] { 1, one.Id, 0 }, new[] { log.Last("InteractionPlaceFutterTrog")[0], log.Last("InteractionPlaceFutterTrog")[2], log.Last("InteractionPlaceFutterTrog")[3] });
+            Place(game, mm, Field(one, 0, 0).Id);
+            Assert.Equal(0, Goods(one, RessourceType.Wood));
+            Assert.Equal(8, game.FutterTrogLeft);
+            Assert.Equal(2, Field(one, 0, 0).AnimalCapacities[AnimalType.Any]);
+            Assert.Null(Pending(game));
+        }
+
+        [Fact]
+        public void StallbauPaysAndBuildsAStallOnAFieldWithoutBuilding()
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            Give(one, stone: 3, reed: 1);
+            GameLogicController.PlaceWorker(game, ActionFieldType.Stallbau, one.Id, mm);
+            Assert.Equal(new object[] { BuildingType.Stall, one.Id }, log.Last("InteractionPlaceBuilding"));
+            Assert.Equal(0, Goods(one, RessourceType.Stone) + Goods(one, RessourceType.Reed));
+            Assert.Throws<Exception>(() => Place(game, mm, Field(one, 0, 0).Id));
+
+            Place(game, mm, Field(one, 1, 2).Id);
+            Assert.Equal(BuildingType.Stall, Field(one, 1, 2).Building);
+            Assert.Equal(3, Field(one, 1, 2).AnimalCapacities[AnimalType.Any]);
+            Assert.Equal(new[] { 1, 3 }, new[] { one.Farm.StallBuilt, game.StallStallungLeft });
+            Assert.False(one.Farm.Buildings.ContainsKey(BuildingType.Stall));
+            Assert.Equal(new object[] { BuildingType.Stall, one.Id, Field(one, 1, 2).Id }, log.Last("DisplayPlaceBuilding"));
+        }
+
+        [Fact]
+        public void StallungenUpgradesStallsPaidWithWoodOrStone()
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            FarmField stall = BuildStall(game, mm, one, 1, 2);
+            Pass(game, mm);
+            Give(one, wood: 4, stone: 5);
+            GameLogicController.PlaceWorker(game, ActionFieldType.Stallungen, one.Id, mm);
+            Assert.Equal(BuildingType.Stallung, log.Last("InteractionUpgradeStall")[0]);
+            Assert.Equal(1, log.Last("InteractionUpgradeStall")[3]);
+            Place(game, mm, stall.Id);
+            Assert.Equal(new object[] { 5, one.Id, ActionFieldType.Stallungen }, log.Last("InteractionPayWoodStone"));
+
+            Assert.Throws<Exception>(() => GameLogicController.CompleteActionChooseRessource(game, one.Id, RessourceType.Wood, mm));
+            GameLogicController.CompleteActionChooseRessource(game, one.Id, RessourceType.Stone, mm);
+            Assert.Equal(BuildingType.Stallung, stall.Building);
+            Assert.Equal(5, stall.AnimalCapacities[AnimalType.Any]);
+            Assert.Equal(new[] { 0, 1, 3, 0 }, new[] { one.Farm.StallBuilt, one.Farm.StallungenBuilt, game.StallStallungLeft, Goods(one, RessourceType.Stone) });
+            Assert.Equal(new List<int>() { stall.Id }, log.Last("DisplayUpgradeStalls")[2]);
+            Assert.Null(Pending(game));
+        }
+
+        [Theory]
+        [InlineData(BuildingType.Schutzhuette)]
+        [InlineData(BuildingType.Lagerstaette)]
+        [InlineData(BuildingType.Liegestallung)]
+        [InlineData(BuildingType.ZimmerHaus)]
+        public void SondergebaeudeBuildsTheChosenBuildingAndRunsItsEffect(BuildingType type)
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            FarmField stall = null;
+            if (type == BuildingType.Liegestallung)
+            {
+                stall = BuildStall(game, mm, one, 1, 2);
+                Pass(game, mm);
+            }
+            Give(one, wood: 3, stone: 3, reed: 1);
+            GameLogicController.PlaceWorker(game, ActionFieldType.Sondergebaeude2, one.Id, mm);
+            Assert.Contains(type, (List<BuildingType>)log.Last("InteractionChooseSpecialBuilding")[0]);
+            GameLogicController.CompleteActionChooseBuilding(game, one.Id, type, mm);
+            Assert.DoesNotContain(type, game.AvailableBuildings);
+            Assert.Equal(new object[] { type, one.Id }, log.Last("DisplayChooseSpecialBuilding"));
+
+            FarmField home = Field(one, 0, 0);
+            FarmField built;
+            switch (type)
+            {
+                case BuildingType.Schutzhuette:
+                    built = Field(one, 1, 2);
+                    Place(game, mm, built.Id);
+                    Assert.Equal(4, ((List<AnimalType>)log.Last("InteractionPlayerChoseAnimal")[0]).Count);
+                    GameLogicController.CompleteActionChooseAnimal(game, one.Id, AnimalType.Pig, mm);
+                    Assert.Equal(1, one.Farm.PlacedAnimals[AnimalType.Pig]);
+                    Assert.Equal(new[] { 1, 2, 1 }, new[] { Goods(one, RessourceType.Wood), Goods(one, RessourceType.Stone), Goods(one, RessourceType.Reed) });
+                    break;
+                case BuildingType.Lagerstaette:
+                    built = home;
+                    Assert.Throws<Exception>(() => Place(game, mm, Field(one, 1, 0).Id));
+                    Place(game, mm, home.Id);
+                    Assert.False(one.Farm.Buildings.ContainsKey(BuildingType.Wohnhuette));
+                    Assert.Equal(new object[] { type, one.Id, home.Id }, log.Last("DisplayUpgradeWohnhuette"));
+                    break;
+                case BuildingType.Liegestallung:
+                    built = stall;
+                    Assert.Equal(3, log.Last("InteractionPayWoodStone")[0]);
+                    GameLogicController.CompleteActionChooseRessource(game, one.Id, RessourceType.Wood, mm);
+                    Assert.Equal(BuildingType.Liegestallung, log.Last("InteractionUpgradeStall")[0]);
+                    Place(game, mm, stall.Id);
+                    Assert.Equal(new[] { 0, 4 }, new[] { one.Farm.StallBuilt, game.StallStallungLeft });
+                    Assert.Equal(new List<AnimalType>() { AnimalType.Cow, AnimalType.Horse }, log.Last("InteractionPlayerChoseAnimal")[0]);
+                    Assert.Throws<Exception>(() => GameLogicController.CompleteActionChooseAnimal(game, one.Id, AnimalType.Sheep, mm));
+                    GameLogicController.CompleteActionChooseAnimal(game, one.Id, AnimalType.Horse, mm);
+                    Assert.Equal(1, stall.CurrentAnimalsPresent[AnimalType.Horse]);
+                    break;
+                default:
+                    built = Field(one, 1, 0);
+                    Assert.Throws<Exception>(() => Place(game, mm, Field(one, 1, 2).Id));
+                    Place(game, mm, built.Id);
+                    Assert.Equal(4, one.WorkerPerRound);
+                    break;
+            }
+            Assert.Equal(type, built.Building);
+            Assert.Equal(built.Id, one.Farm.Buildings[type]);
+            Assert.Null(Pending(game));
+            Assert.Equal(type == BuildingType.Liegestallung ? 2 : 1, log.Count("DisplayActionDone"));
+        }
+
+        [Fact]
+        public void AnUnaffordableSpecialBuildingIsRefused()
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            Give(one, wood: 2, stone: 1);
+            GameLogicController.PlaceWorker(game, ActionFieldType.Sondergebaeude1, one.Id, mm);
+            Assert.Equal(new List<BuildingType>() { BuildingType.Schutzhuette }, log.Last("InteractionChooseSpecialBuilding")[0]);
+            Assert.Throws<Exception>(() => GameLogicController.CompleteActionChooseBuilding(game, one.Id, BuildingType.ZimmerHaus, mm));
+            Assert.Contains(BuildingType.ZimmerHaus, game.AvailableBuildings);
+            Assert.Equal(2, Goods(one, RessourceType.Wood));
+        }
+
+        /// <summary>Answers whatever the current player is asked, once, then sends Done while the action still waits.</summary>
+        private static void Answer(Game game, MessageLog log, IABVMessageManager mm)
+        {
+            Player player = game.Players[game.CurrentPlayer];
+            var (name, args) = log.Calls.Last(c => c.Name.StartsWith("Interaction"));
+            log.Clear();
+            switch (name)
+            {
+                case "InteractionPlaceBorder":
+                    Place(game, mm, player.Farm.FarmFieldBorders.Values.First(b => !b.Occupied).Id); break;
+                case "InteractionPlaceFutterTrog":
+                    Place(game, mm, player.Farm.FarmFields.Values.First(f => !f.FutterTrog).Id); break;
+                case "InteractionPlaceBuilding":
+                    var placement = new FreeFieldPrecondition() { BesideWohnhuette = (BuildingType)args[0] == BuildingType.ZimmerHaus };
+                    Place(game, mm, player.Farm.FarmFields.Values.First(f => placement.Fits(game, player, f)).Id); break;
+                case "InteractionUpgradeStall":
+                    Place(game, mm, player.Farm.FarmFields.Values.First(f => f.Building == BuildingType.Stall).Id); break;
+                case "InteractionUpgradeWohnhuette":
+                    Place(game, mm, player.Farm.Buildings[BuildingType.Wohnhuette]); break;
+                case "InteractionEarnFarmFields":
+                    GameLogicController.CompleteActionChooseDirection(game, player.Id, BorderDirection.Right, mm); break;
+                case "InteractionPayWoodStone":
+                    GameLogicController.CompleteActionChooseRessource(game, player.Id, RessourceType.Wood, mm); break;
+                case "InteractionChooseSpecialBuilding":
+                    GameLogicController.CompleteActionChooseBuilding(game, player.Id, ((List<BuildingType>)args[0])[0], mm); break;
+                case "InteractionPlayerChoseAnimal":
+                    GameLogicController.CompleteActionChooseAnimal(game, player.Id, ((List<AnimalType>)args[0])[0], mm); break;
+            }
+            if (Pending(game) != null && log.Calls.Any(c => c.Name == name))
+                GameLogicController.CompleteActionDone(game, player.Id, mm);
+        }
+
+        [Fact]
+        public void WorkersOnAllSeventeenFieldsCompleteTheirActions()
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            ActionFieldType[] order =
+            {
+                ActionFieldType.Stallbau, ActionFieldType.Holz3, ActionFieldType.Stallungen, ActionFieldType.Stein1,
+                ActionFieldType.Sondergebaeude1, ActionFieldType.Stein2, ActionFieldType.Erweitern, ActionFieldType.Baustoffe,
+                ActionFieldType.Zaeune, ActionFieldType.Mauern, ActionFieldType.Futtertrog, ActionFieldType.Sondergebaeude2,
+                ActionFieldType.StartspielerHolz, ActionFieldType.Dorfteich, ActionFieldType.SchweizeundSchafzucht,
+                ActionFieldType.RinderundSchweinezucht, ActionFieldType.PferdeundSchafzucht
+            };
+            game.One().ActionsLeft = 9;
+            game.Two().ActionsLeft = 8;
+            foreach (Player player in game.Players.Values)
+                Give(player, wood: 20, stone: 20, reed: 5);
+
+            foreach (ActionFieldType field in order)
+            {
+                Guid player = game.CurrentPlayer;
+                log.Clear();
+                GameLogicController.PlaceWorker(game, field, player, mm);
+                for (int i = 0; i < 10 && Pending(game) != null; i++)
+                    Answer(game, log, mm);
+                Assert.Null(Pending(game));
+                Assert.Equal(field, game.PlayerRoundDescriptions[player].ActiveActionField);
+                GameLogicController.EndAction(game, player, mm);
+            }
+
+            Assert.Equal(order.Select(f => f.ToString()), game.TurnSteps[0].Actions);
+            Player one = game.One(), two = game.Two();
+            Assert.Equal(new[] { 0, 1 }, new[] { one.Farm.StallBuilt, one.Farm.StallungenBuilt });
+            Assert.Equal(new[] { BuildingType.Wohnhuette, BuildingType.Schutzhuette }, one.Farm.Buildings.Keys);
+            Assert.Equal(9, one.Farm.FarmFields.Count);
+            Assert.True(one.Farm.FarmFields.Values.Count(f => f.FutterTrog) == 1 && two.Farm.FarmFieldBorders.Values.Count(b => b.Occupied) == 2);
+            Assert.Equal(new[] { BuildingType.Lagerstaette }, two.Farm.Buildings.Keys);
+
+            GameLogicController.CalculatePlayerScore(game, mm, new KeyValuePair<Guid, Player>(one.Id, one));
+            Assert.Equal(4, one.ABVScoreDetail.BuildingScore);
+        }
+
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        [InlineData(3)]
+        [InlineData(4)]
+        [InlineData(5)]
+        [InlineData(6)]
+        public void TwoAIsPlayAGameToItsEnd(int run)
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            if (run % 2 == 0)
+                log.Drive(game, mm, new ABVTemplateAI(), new ABVHannoAI());
+            else
+                log.Drive(game, mm, new ABVHannoAI(), new ABVTemplateAI());
+
+            Assert.True(game.MetaGameInfos.GameEnded);
+            Assert.Equal(1, log.Count("DisplayEndGame"));
+            Assert.Contains(game.MetaGameInfos.WinnerId, game.Players.Keys);
+            Assert.True(log.Count("DisplayPlaceBorders") > 0 && log.Count("DisplayPlayerEarnFarmFieldsAction") > 0 && log.Count("DisplayPlaceBuilding") > 0);
+        }
+    }
+}
