@@ -16,7 +16,7 @@ public class GameData<TGame, TPlayer, TStats>
     public List<Guid> LocalPlayers { get; set; } = new List<Guid>();
 }
 
-public abstract class GameHolderBase<TGame, TPlayer, TStats> : zfMonoBehaviourSingleton<GameHolderBase<TGame, TPlayer, TStats>>
+public abstract class GameHolderBase<TGame, TPlayer, TStats> : zfMonoBehaviourSingleton<GameHolderBase<TGame, TPlayer, TStats>>, IGameHolder
 {
     public Dictionary<Guid, GameData<TGame, TPlayer, TStats>> Games { get; } = new Dictionary<Guid, GameData<TGame, TPlayer, TStats>>();
     public Guid CurrentGameGuid { get; set; }
@@ -27,6 +27,14 @@ public abstract class GameHolderBase<TGame, TPlayer, TStats> : zfMonoBehaviourSi
     {
         Games[gameId] = data;
         if (makeCurrent) CurrentGameGuid = gameId;
+    }
+
+    public object ShowGame(Guid gameId)
+    {
+        var data = Games[gameId];
+        CurrentGameGuid = gameId;
+        zfMonoBehaviourSingleton<MenuScreenManagerBase<TGame, TPlayer, TStats>>._.ShowGameScreen(data);
+        return data.Data;
     }
 }
 
@@ -90,21 +98,34 @@ public abstract class DisplayStartGameCommandBase<TGame, TPlayer, TStats> : ICom
     }
 }
 
+/// <summary>Readies the screen of a known game for play, showing the game first when it is not the current one.</summary>
 public abstract class DisplayReadyToPlayCommandBase : ICommand
 {
     protected Guid gameId;
 
     protected DisplayReadyToPlayCommandBase(Guid gameid) { gameId = gameid; }
 
-    protected abstract void AdditionalSetup();
+    protected virtual void AdditionalSetup() { }
 
-    public Promise<Exception> Execute() => CommandBases.Run(AdditionalSetup);
+    public Promise<Exception> Execute() => CommandBases.Run(() =>
+    {
+        var holder = CommandBases.Holder();
+        if (holder.CurrentGameGuid != gameId)
+            holder.ShowGame(gameId);
+        AdditionalSetup();
+    });
 }
 
+/// <summary>
+/// Shows a saved game again in place of the holder's current game and resumes it. With Undo set, a game
+/// that has been played goes back to its state before the last worker placement first.
+/// </summary>
 public abstract class DisplayReloadGameCommandBase<TGame, TPlayer, TStats> : ICommand
 {
     protected TGame game;
     protected bool isLocal;
+
+    public bool Undo { get; set; }
 
     protected DisplayReloadGameCommandBase(TGame game, bool isLocal)
     {
@@ -112,18 +133,26 @@ public abstract class DisplayReloadGameCommandBase<TGame, TPlayer, TStats> : ICo
         this.isLocal = isLocal;
     }
 
-    protected abstract void AdditonalSetup();
+    protected virtual void AdditonalSetup() { }
     protected abstract void DisplayReloadedGame();
     protected abstract bool SetToPreviousState();
     protected abstract bool CheckIfReloading();
 
     public Promise<Exception> Execute() => CommandBases.Run(() =>
     {
+        var holder = zfMonoBehaviourSingleton<GameHolderBase<TGame, TPlayer, TStats>>._;
+        var gameData = holder.Games[holder.CurrentGameGuid];
+        gameData.Data = game;
+        gameData.IsLocal = isLocal;
+        if (Undo && CheckIfReloading())
+            SetToPreviousState();
+        zfMonoBehaviourSingleton<MenuScreenManagerBase<TGame, TPlayer, TStats>>._.ShowGameScreen(gameData);
         AdditonalSetup();
         DisplayReloadedGame();
     });
 }
 
+/// <summary>Builds a local game from the replay's data, makes it the current game, shows it and starts it.</summary>
 public abstract class DisplayReplayGameCommandBase<TGame, TPlayer, TStats> : ICommand
 {
     protected GameReplayData data;
@@ -133,9 +162,15 @@ public abstract class DisplayReplayGameCommandBase<TGame, TPlayer, TStats> : ICo
     protected abstract GameData<TGame, TPlayer, TStats> CreateGameData();
 
     public Promise<Exception> Execute() => CommandBases.Run(() =>
-        zfMonoBehaviourSingleton<GameHolderBase<TGame, TPlayer, TStats>>._.AddGame(data.GameId, CreateGameData()));
+    {
+        var gameData = CreateGameData();
+        zfMonoBehaviourSingleton<GameHolderBase<TGame, TPlayer, TStats>>._.AddGame(data.GameId, gameData);
+        zfMonoBehaviourSingleton<MenuScreenManagerBase<TGame, TPlayer, TStats>>._.ShowGameScreen(gameData);
+        GameLogicRegistry.Get<TGame, TPlayer, TStats>().StartGame(gameData.Data, UnityEngine.Object.FindObjectOfType<IMessageManagerBase>());
+    });
 }
 
+/// <summary>Makes a known game the current one and shows it.</summary>
 public abstract class RequestChangeGameCommandBase : ICommand
 {
     protected Guid gameId;
@@ -144,11 +179,24 @@ public abstract class RequestChangeGameCommandBase : ICommand
 
     protected abstract void AdditionalGameSetupStep(IBaseGameBase game);
 
-    public Promise<Exception> Execute() => CommandBases.Run(() => throw new NotSupportedException("Changing the current game is not supported yet."));
+    public Promise<Exception> Execute() => CommandBases.Run(() =>
+    {
+        var game = CommandBases.Holder().ShowGame(gameId);
+        AdditionalGameSetupStep(game as IBaseGameBase);
+    });
+}
+
+/// <summary>The game holder as the commands that know no game type reach it.</summary>
+public interface IGameHolder
+{
+    Guid CurrentGameGuid { get; }
+    object ShowGame(Guid gameId);
 }
 
 static class CommandBases
 {
+    internal static IGameHolder Holder() => UnityEngine.Object.FindObjectOfType<IGameHolder>();
+
     internal static Promise<Exception> Run(Action step)
     {
         var def = new Deferred<Exception>();

@@ -1,7 +1,8 @@
-// Stand-in for the maker's shared client message manager (ICommand, ClientMessageManagerBase): one queue that runs one command at a time.
+// Stand-in for the maker's shared client message manager (ICommand, ClientMessageManagerBase, the server's due-time message): one queue that runs one command at a time.
 using System;
 using System.Collections.Generic;
 using Assets._GarvoVoLibs.Net.SignalRHubs;
+using Assets._GarvoVoSharedScripts.Helpers;
 using Promises;
 using UnityEngine;
 
@@ -12,6 +13,13 @@ public interface ICommand
 
 namespace _GarvoVoSharedScripts.MessageManagerNamespace
 {
+    /// <summary>The server ended a game because a player let the turn time run out; the winner is a seat index.</summary>
+    public class GameEndedBecauseOfDueTimeMessage
+    {
+        public Guid GameId { get; set; }
+        public int WinnerId { get; set; }
+    }
+
     public abstract class ClientMessageManagerBase<TGame, TPlayer, TStats, TSelf> : MonoBehaviour
         where TSelf : ClientMessageManagerBase<TGame, TPlayer, TStats, TSelf>
     {
@@ -23,6 +31,11 @@ namespace _GarvoVoSharedScripts.MessageManagerNamespace
 
         public void Start()
         {
+            LPManager._.AddListener(typeof(GameEndedBecauseOfDueTimeMessage), (sender, args) =>
+            {
+                var msg = (GameEndedBecauseOfDueTimeMessage)args.Message;
+                DisplayEndGameBecauseOfDueTime(msg.WinnerId, msg.GameId, args.Priority);
+            });
             RegisterListeners();
             SetSpecificGameReferences();
         }

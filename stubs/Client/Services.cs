@@ -64,7 +64,13 @@ namespace _GarvoVoLibs
 {
     public static class Db
     {
-        public static void Log(string message, object context) => Debug.Log(message);
+        public static List<string> Logged { get; } = new List<string>();
+
+        public static void Log(string message, object context)
+        {
+            Logged.Add(message);
+            Debug.Log(message);
+        }
     }
 }
 
@@ -72,12 +78,24 @@ namespace _GarvoVoSharedScripts
 {
     public class MenuScreenManager : zfMonoBehaviourSingleton<MenuScreenManager>
     {
-        public void UpdateGame(Guid gameId) => Debug.Log($"Menu: game {gameId} updated");
+        public List<Guid> UpdatedGames { get; } = new List<Guid>();
+
+        public void UpdateGame(Guid gameId)
+        {
+            UpdatedGames.Add(gameId);
+            Debug.Log($"Menu: game {gameId} updated");
+        }
     }
 
     public class NotificationsManager : zfMonoBehaviourSingleton<NotificationsManager>
     {
-        public void NewNotification(string text, object icon) => Debug.Log($"Notification: {text}");
+        public List<string> Notifications { get; } = new List<string>();
+
+        public void NewNotification(string text, object icon)
+        {
+            Notifications.Add(text);
+            Debug.Log($"Notification: {text}");
+        }
     }
 
     public class OnlinePlayManager : zfMonoBehaviourSingleton<OnlinePlayManager> { }
@@ -144,9 +162,11 @@ namespace Assets._GarvoVoLibs.Net.SignalRHubs
     public class GameServer
     {
         public bool Refuse { get; set; }
+        public List<(string Method, object Signal)> Received { get; } = new List<(string, object)>();
 
         public Promise<object, Exception> Receive(string method, object signal)
         {
+            Received.Add((method, signal));
             var def = new Deferred<object, Exception>();
             if (Refuse) def.Reject(new InvalidOperationException($"The server refused {method}."));
             else def.Resolve(signal);

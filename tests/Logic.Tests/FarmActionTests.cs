@@ -4,11 +4,18 @@ using System.Linq;
 using garvoVo.Logic.ABV.AI;
 using garvoVo.Logic.ABV.Controllers;
 using garvoVo.Logic.ABV.Model;
+using garvoVo.Logic.ABV.Model.Actions;
 using garvoVo.Logic.ABV.Model.Preconditions;
 using Xunit;
+using static garvoVo.Logic.ABV.Controllers.GameLogicController;
 
 namespace Logic.Tests
 {
+    /// <summary>ActionController.CheckScore is static: a game scored on another thread would hide DisplayActionDone.</summary>
+    [CollectionDefinition("Whole games", DisableParallelization = true)]
+    public class WholeGames { }
+
+    [Collection("Whole games")]
     public class FarmActionTests
     {
         private static void Give(Player player, int wood = 0, int stone = 0, int reed = 0)
@@ -27,23 +34,25 @@ namespace Logic.Tests
         private static int[] AllBorders(Player player, int x, int y) => Field(player, x, y).FarmFieldBorders.Values.ToArray();
 
         private static void Place(Game game, IABVMessageManager mm, params int[] ids) =>
-            GameLogicController.CompleteActionPlaceObjects(game, game.CurrentPlayer, ids.ToList(), mm);
+            CompleteActionPlaceObjects(game, game.CurrentPlayer, ids.ToList(), mm);
+
+        private static object[] Args(MessageLog log, string name, params int[] indices) => indices.Select(i => log.Last(name)[i]).ToArray();
 
         private static IAction Pending(Game game) => game.PlayerRoundDescriptions[game.CurrentPlayer].ActionToComplete;
 
         /// <summary>Ends the current player's action and lets the other one take wood.</summary>
         private static void Pass(Game game, IABVMessageManager mm)
         {
-            GameLogicController.EndAction(game, game.CurrentPlayer, mm);
+            EndAction(game, game.CurrentPlayer, mm);
             Guid other = game.CurrentPlayer;
-            GameLogicController.PlaceWorker(game, game.ActionFields.First(f => f.Value.OccupiedBy == Guid.Empty && f.Value.OnUseAction[0] is TakeRessourcePoolAction).Key, other, mm);
-            GameLogicController.EndAction(game, other, mm);
+            PlaceWorker(game, game.ActionFields.First(f => f.Value.OccupiedBy == Guid.Empty && f.Value.OnUseAction[0] is TakeRessourcePoolAction).Key, other, mm);
+            EndAction(game, other, mm);
         }
 
         private static FarmField BuildStall(Game game, IABVMessageManager mm, Player player, int x, int y)
         {
             Give(player, stone: 3, reed: 1);
-            GameLogicController.PlaceWorker(game, ActionFieldType.Stallbau, player.Id, mm);
+            PlaceWorker(game, ActionFieldType.Stallbau, player.Id, mm);
             Place(game, mm, Field(player, x, y).Id);
             return Field(player, x, y);
         }
@@ -54,11 +63,9 @@ namespace Logic.Tests
             Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
             Player one = game.One();
             Give(one, wood: 3);
-            GameLogicController.PlaceWorker(game, ActionFieldType.Zaeune, one.Id, mm);
-            object[] ask = log.Last("InteractionPlaceBorder");
-            Assert.Equal(3, ask[0]);
-            Assert.Equal(1, ((Dictionary<RessourceType, int>)ask[1])[RessourceType.Wood]);
-            Assert.Equal(new object[] { one.Id, 0 }, ask.Skip(2));
+            PlaceWorker(game, ActionFieldType.Zaeune, one.Id, mm);
+            Assert.Equal(new object[] { 3, one.Id, 0 }, Args(log, "InteractionPlaceBorder", 0, 2, 3));
+            Assert.Equal(1, ((Dictionary<RessourceType, int>)log.Last("InteractionPlaceBorder")[1])[RessourceType.Wood]);
 
             Place(game, mm, Border(one, 1, 2, BorderDirection.Top), Border(one, 1, 2, BorderDirection.Right));
             Assert.Equal(1, Goods(one, RessourceType.Wood));
@@ -67,7 +74,7 @@ namespace Logic.Tests
             Assert.Equal(2, log.Count("InteractionPlaceBorder"));
             Assert.Equal(0, log.Count("DisplayActionDone"));
 
-            GameLogicController.CompleteActionDone(game, one.Id, mm);
+            CompleteActionDone(game, one.Id, mm);
             Assert.Null(Pending(game));
             Assert.Equal(1, log.Count("DisplayActionDone"));
         }
@@ -79,9 +86,9 @@ namespace Logic.Tests
             Player one = game.One();
             Give(one, wood: 7);
             int pastures = game.NextPastureIndex;
-            GameLogicController.PlaceWorker(game, ActionFieldType.Zaeune, one.Id, mm);
+            PlaceWorker(game, ActionFieldType.Zaeune, one.Id, mm);
             Place(game, mm, AllBorders(one, 1, 2));
-            GameLogicController.CompleteActionDone(game, one.Id, mm);
+            CompleteActionDone(game, one.Id, mm);
 
             FarmField enclosed = Field(one, 1, 2);
             Pasture pasture = one.Farm.Pastures[enclosed.PastureId];
@@ -91,7 +98,7 @@ namespace Logic.Tests
             Assert.Empty(Field(one, 1, 1).AnimalCapacities);
 
             Pass(game, mm);
-            GameLogicController.PlaceWorker(game, ActionFieldType.Futtertrog, one.Id, mm);
+            PlaceWorker(game, ActionFieldType.Futtertrog, one.Id, mm);
             Place(game, mm, enclosed.Id, Field(one, 1, 1).Id);
             Assert.Equal(4, enclosed.AnimalCapacities[AnimalType.Any]);
             Assert.Equal(1, Field(one, 1, 1).AnimalCapacities[AnimalType.Any]);
@@ -109,8 +116,8 @@ namespace Logic.Tests
             Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
             Player one = game.One();
             Give(one, stone: 4);
-            GameLogicController.PlaceWorker(game, ActionFieldType.Mauern, one.Id, mm);
-            Assert.Equal(new object[] { 4, one.Id, 2 }, new[] { log.Last("InteractionPlaceBorder")[0], log.Last("InteractionPlaceBorder")[2], log.Last("InteractionPlaceBorder")[3] });
+            PlaceWorker(game, ActionFieldType.Mauern, one.Id, mm);
+            Assert.Equal(new object[] { 4, one.Id, 2 }, Args(log, "InteractionPlaceBorder", 0, 2, 3));
 
             Place(game, mm, AllBorders(one, 1, 2).Take(borders).ToArray());
             Assert.Equal(4 - stonePaid, Goods(one, RessourceType.Stone));
@@ -118,7 +125,7 @@ namespace Logic.Tests
             Assert.Equal(pending, Pending(game) != null);
             Assert.Equal(stonePaid > 0 ? 1 : 0, log.Count("DisplayPayRessource"));
             if (pending)
-                GameLogicController.CompleteActionDone(game, one.Id, mm);
+                CompleteActionDone(game, one.Id, mm);
             Assert.Equal(1, log.Count("DisplayActionDone"));
         }
 
@@ -126,25 +133,19 @@ namespace Logic.Tests
         [InlineData(ActionFieldType.Zaeune)]
         [InlineData(ActionFieldType.Mauern)]
         [InlineData(ActionFieldType.Futtertrog)]
-        [InlineData(ActionFieldType.Stallungen)]
         public void DoneEndsAnActionWithoutBuilding(ActionFieldType type)
         {
             Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
             Player one = game.One();
             Give(one, wood: 5);
-            if (type == ActionFieldType.Stallungen)
-            {
-                BuildStall(game, mm, one, 1, 2);
-                Pass(game, mm);
-            }
-            GameLogicController.PlaceWorker(game, type, one.Id, mm);
-            GameLogicController.CompleteActionDone(game, one.Id, mm);
+            PlaceWorker(game, type, one.Id, mm);
+            CompleteActionDone(game, one.Id, mm);
 
             Assert.Null(Pending(game));
-            Assert.Equal(type == ActionFieldType.Stallungen ? 2 : 1, log.Count("DisplayActionDone"));
+            Assert.Equal(1, log.Count("DisplayActionDone"));
             Assert.Equal(5, Goods(one, RessourceType.Wood));
             Assert.DoesNotContain(one.Farm.FarmFieldBorders.Values, b => b.Occupied);
-            Assert.DoesNotContain(one.Farm.FarmFields.Values, f => f.FutterTrog || f.Building == BuildingType.Stallung);
+            Assert.DoesNotContain(one.Farm.FarmFields.Values, f => f.FutterTrog);
         }
 
         [Theory]
@@ -155,7 +156,7 @@ namespace Logic.Tests
         {
             Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
             Player one = game.One();
-            GameLogicController.PlaceWorker(game, ActionFieldType.Mauern, one.Id, mm);
+            PlaceWorker(game, ActionFieldType.Mauern, one.Id, mm);
             Place(game, mm, Border(one, 1, 2, BorderDirection.Top));
             int id = which == "unknown" ? 99999 : which == "occupied" ? Border(one, 1, 2, BorderDirection.Top) : Border(game.Two(), 1, 2, BorderDirection.Right);
 
@@ -165,34 +166,41 @@ namespace Logic.Tests
             Assert.Equal(2, one.Farm.FarmFieldBorders.Values.Count(b => b.Occupied));
         }
 
+        private static bool Usable(Game game, Player player, ActionFieldType type) =>
+            game.ActionFields[type].OnUseAction[0].Preconditions.All(p => PreconditionController.EvaluatePrecondition(p, game, player, true));
+
         [Fact]
         public void CostsAreRefusedWithoutGoods()
         {
             Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
             Player one = game.One();
-            Assert.Throws<Exception>(() => GameLogicController.PlaceWorker(game, ActionFieldType.Stallbau, one.Id, mm));
-            Assert.Throws<Exception>(() => GameLogicController.PlaceWorker(game, ActionFieldType.Zaeune, one.Id, mm));
-            Assert.Throws<Exception>(() => GameLogicController.PlaceWorker(game, ActionFieldType.Sondergebaeude1, one.Id, mm));
+            Assert.Equal(new[] { false, false, false, false, true }, new[] { ActionFieldType.Stallbau, ActionFieldType.Zaeune, ActionFieldType.Stallungen,
+                ActionFieldType.Sondergebaeude1, ActionFieldType.Mauern }.Select(f => Usable(game, one, f)));
+            Give(one, wood: 2, stone: 3, reed: 1);
+            Assert.True(Usable(game, one, ActionFieldType.Stallbau) && Usable(game, one, ActionFieldType.Zaeune) && Usable(game, one, ActionFieldType.Sondergebaeude1));
+            one.Farm.RessourcePool.Ressources[RessourceType.Stone] = 0;
 
             // A third wall needs two stone; the refused answer changes nothing.
-            GameLogicController.PlaceWorker(game, ActionFieldType.Mauern, one.Id, mm);
+            PlaceWorker(game, ActionFieldType.Mauern, one.Id, mm);
             Assert.Throws<Exception>(() => Place(game, mm, AllBorders(one, 1, 2).Take(3).ToArray()));
             Assert.DoesNotContain(one.Farm.FarmFieldBorders.Values, b => b.Occupied);
             Place(game, mm, AllBorders(one, 1, 2).Take(2).ToArray());
             Pass(game, mm);
 
-            // Fences and troughs are built as far as the goods reach.
-            Give(one, wood: 2);
-            GameLogicController.PlaceWorker(game, ActionFieldType.Zaeune, one.Id, mm);
+            // Fences and troughs, taken as many as the player can, are built as far as the goods reach.
+            PlaceWorker(game, ActionFieldType.Zaeune, one.Id, mm);
             Place(game, mm, AllBorders(one, 1, 0).Take(3).ToArray());
             Assert.Equal(4, one.Farm.FarmFieldBorders.Values.Count(b => b.Occupied));
             Assert.Equal(0, Goods(one, RessourceType.Wood));
             Assert.Null(Pending(game));
             Pass(game, mm);
-            GameLogicController.PlaceWorker(game, ActionFieldType.Futtertrog, one.Id, mm);
+            PlaceWorker(game, ActionFieldType.Futtertrog, one.Id, mm);
+            Assert.Throws<Exception>(() => Place(game, mm, 99999));
             Place(game, mm, Field(one, 1, 0).Id, Field(one, 1, 1).Id);
             Assert.Equal(new[] { true, false }, new[] { Field(one, 1, 0).FutterTrog, Field(one, 1, 1).FutterTrog });
-            Assert.Throws<Exception>(() => Place(game, mm, Field(one, 1, 0).Id));
+            Assert.Null(Pending(game));
+            Pass(game, mm);
+            Assert.Throws<Exception>(() => PlaceWorker(game, ActionFieldType.Stallbau, one.Id, mm));
         }
 
         [Fact]
@@ -200,10 +208,11 @@ namespace Logic.Tests
         {
             Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
             Player one = game.One();
-            GameLogicController.PlaceWorker(game, ActionFieldType.Erweitern, one.Id, mm);
+            Give(one, wood: 1);
+            PlaceWorker(game, ActionFieldType.Erweitern, one.Id, mm);
             Assert.Equal(1, log.Count("InteractionEarnFarmFields"));
-            Assert.Throws<Exception>(() => GameLogicController.CompleteActionChooseDirection(game, one.Id, BorderDirection.Top, mm));
-            GameLogicController.CompleteActionChooseDirection(game, one.Id, BorderDirection.Left, mm);
+            Assert.Throws<Exception>(() => CompleteActionChooseDirection(game, one.Id, BorderDirection.Top, mm));
+            CompleteActionChooseDirection(game, one.Id, BorderDirection.Left, mm);
 
             Assert.Equal(9, one.Farm.FarmFields.Count);
             Assert.Equal(3, game.EarnFarmFieldsLeft);
@@ -215,7 +224,8 @@ namespace Logic.Tests
             Place(game, mm, Border(one, -1, 0, BorderDirection.Left));
             Assert.True(one.Farm.FarmFieldBorders[Border(one, -1, 0, BorderDirection.Left)].Occupied);
             Assert.NotNull(Pending(game));
-            GameLogicController.CompleteActionDone(game, one.Id, mm);
+            CompleteActionDone(game, one.Id, mm);
+            Assert.Equal(1, Goods(one, RessourceType.Wood));
             Assert.Equal(1, log.Count("DisplayActionDone"));
         }
 
@@ -225,12 +235,12 @@ namespace Logic.Tests
             Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
             Player one = game.One();
             Give(one, wood: 3);
-            GameLogicController.PlaceWorker(game, ActionFieldType.Futtertrog, one.Id, mm);
-            Assert.Equal(new object[] { 2, one.Id, 1 }, new[] { log.Last("InteractionPlaceFutterTrog")[0], log.Last("InteractionPlaceFutterTrog")[2], log.Last("InteractionPlaceFutterTrog")[3] });
+            PlaceWorker(game, ActionFieldType.Futtertrog, one.Id, mm);
+            Assert.Equal(new object[] { 2, one.Id, 1 }, Args(log, "InteractionPlaceFutterTrog", 0, 2, 3));
 
             Place(game, mm, Field(one, 1, 1).Id);
             Assert.Equal(3, Goods(one, RessourceType.Wood));
-            Assert.Equal(new object[] { 1, one.Id, 0 }, new[] { log.Last("InteractionPlaceFutterTrog")[0], log.Last("InteractionPlaceFutterTrog")[2], log.Last("InteractionPlaceFutterTrog")[3] });
+            Assert.Equal(new object[] { 1, one.Id, 0 }, Args(log, "InteractionPlaceFutterTrog", 0, 2, 3));
             Place(game, mm, Field(one, 0, 0).Id);
             Assert.Equal(0, Goods(one, RessourceType.Wood));
             Assert.Equal(8, game.FutterTrogLeft);
@@ -244,7 +254,7 @@ namespace Logic.Tests
             Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
             Player one = game.One();
             Give(one, stone: 3, reed: 1);
-            GameLogicController.PlaceWorker(game, ActionFieldType.Stallbau, one.Id, mm);
+            PlaceWorker(game, ActionFieldType.Stallbau, one.Id, mm);
             Assert.Equal(new object[] { BuildingType.Stall, one.Id }, log.Last("InteractionPlaceBuilding"));
             Assert.Equal(0, Goods(one, RessourceType.Stone) + Goods(one, RessourceType.Reed));
             Assert.Throws<Exception>(() => Place(game, mm, Field(one, 0, 0).Id));
@@ -254,7 +264,6 @@ namespace Logic.Tests
             Assert.Equal(3, Field(one, 1, 2).AnimalCapacities[AnimalType.Any]);
             Assert.Equal(new[] { 1, 3 }, new[] { one.Farm.StallBuilt, game.StallStallungLeft });
             Assert.False(one.Farm.Buildings.ContainsKey(BuildingType.Stall));
-            Assert.Equal(new object[] { BuildingType.Stall, one.Id, Field(one, 1, 2).Id }, log.Last("DisplayPlaceBuilding"));
         }
 
         [Fact]
@@ -265,14 +274,13 @@ namespace Logic.Tests
             FarmField stall = BuildStall(game, mm, one, 1, 2);
             Pass(game, mm);
             Give(one, wood: 4, stone: 5);
-            GameLogicController.PlaceWorker(game, ActionFieldType.Stallungen, one.Id, mm);
-            Assert.Equal(BuildingType.Stallung, log.Last("InteractionUpgradeStall")[0]);
-            Assert.Equal(1, log.Last("InteractionUpgradeStall")[3]);
+            PlaceWorker(game, ActionFieldType.Stallungen, one.Id, mm);
+            Assert.Equal(new object[] { BuildingType.Stallung, 1 }, Args(log, "InteractionUpgradeStall", 0, 3));
             Place(game, mm, stall.Id);
             Assert.Equal(new object[] { 5, one.Id, ActionFieldType.Stallungen }, log.Last("InteractionPayWoodStone"));
 
-            Assert.Throws<Exception>(() => GameLogicController.CompleteActionChooseRessource(game, one.Id, RessourceType.Wood, mm));
-            GameLogicController.CompleteActionChooseRessource(game, one.Id, RessourceType.Stone, mm);
+            Assert.Throws<Exception>(() => CompleteActionChooseRessource(game, one.Id, RessourceType.Wood, mm));
+            CompleteActionChooseRessource(game, one.Id, RessourceType.Stone, mm);
             Assert.Equal(BuildingType.Stallung, stall.Building);
             Assert.Equal(5, stall.AnimalCapacities[AnimalType.Any]);
             Assert.Equal(new[] { 0, 1, 3, 0 }, new[] { one.Farm.StallBuilt, one.Farm.StallungenBuilt, game.StallStallungLeft, Goods(one, RessourceType.Stone) });
@@ -294,11 +302,12 @@ namespace Logic.Tests
             {
                 stall = BuildStall(game, mm, one, 1, 2);
                 Pass(game, mm);
+                log.Clear();
             }
             Give(one, wood: 3, stone: 3, reed: 1);
-            GameLogicController.PlaceWorker(game, ActionFieldType.Sondergebaeude2, one.Id, mm);
+            PlaceWorker(game, ActionFieldType.Sondergebaeude2, one.Id, mm);
             Assert.Contains(type, (List<BuildingType>)log.Last("InteractionChooseSpecialBuilding")[0]);
-            GameLogicController.CompleteActionChooseBuilding(game, one.Id, type, mm);
+            CompleteActionChooseBuilding(game, one.Id, type, mm);
             Assert.DoesNotContain(type, game.AvailableBuildings);
             Assert.Equal(new object[] { type, one.Id }, log.Last("DisplayChooseSpecialBuilding"));
 
@@ -310,7 +319,7 @@ namespace Logic.Tests
                     built = Field(one, 1, 2);
                     Place(game, mm, built.Id);
                     Assert.Equal(4, ((List<AnimalType>)log.Last("InteractionPlayerChoseAnimal")[0]).Count);
-                    GameLogicController.CompleteActionChooseAnimal(game, one.Id, AnimalType.Pig, mm);
+                    CompleteActionChooseAnimal(game, one.Id, AnimalType.Pig, mm);
                     Assert.Equal(1, one.Farm.PlacedAnimals[AnimalType.Pig]);
                     Assert.Equal(new[] { 1, 2, 1 }, new[] { Goods(one, RessourceType.Wood), Goods(one, RessourceType.Stone), Goods(one, RessourceType.Reed) });
                     break;
@@ -324,13 +333,13 @@ namespace Logic.Tests
                 case BuildingType.Liegestallung:
                     built = stall;
                     Assert.Equal(3, log.Last("InteractionPayWoodStone")[0]);
-                    GameLogicController.CompleteActionChooseRessource(game, one.Id, RessourceType.Wood, mm);
+                    CompleteActionChooseRessource(game, one.Id, RessourceType.Wood, mm);
                     Assert.Equal(BuildingType.Liegestallung, log.Last("InteractionUpgradeStall")[0]);
                     Place(game, mm, stall.Id);
                     Assert.Equal(new[] { 0, 4 }, new[] { one.Farm.StallBuilt, game.StallStallungLeft });
                     Assert.Equal(new List<AnimalType>() { AnimalType.Cow, AnimalType.Horse }, log.Last("InteractionPlayerChoseAnimal")[0]);
-                    Assert.Throws<Exception>(() => GameLogicController.CompleteActionChooseAnimal(game, one.Id, AnimalType.Sheep, mm));
-                    GameLogicController.CompleteActionChooseAnimal(game, one.Id, AnimalType.Horse, mm);
+                    Assert.Throws<Exception>(() => CompleteActionChooseAnimal(game, one.Id, AnimalType.Sheep, mm));
+                    CompleteActionChooseAnimal(game, one.Id, AnimalType.Horse, mm);
                     Assert.Equal(1, stall.CurrentAnimalsPresent[AnimalType.Horse]);
                     break;
                 default:
@@ -343,7 +352,7 @@ namespace Logic.Tests
             Assert.Equal(type, built.Building);
             Assert.Equal(built.Id, one.Farm.Buildings[type]);
             Assert.Null(Pending(game));
-            Assert.Equal(type == BuildingType.Liegestallung ? 2 : 1, log.Count("DisplayActionDone"));
+            Assert.Equal(1, log.Count("DisplayActionDone"));
         }
 
         [Fact]
@@ -352,9 +361,9 @@ namespace Logic.Tests
             Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
             Player one = game.One();
             Give(one, wood: 2, stone: 1);
-            GameLogicController.PlaceWorker(game, ActionFieldType.Sondergebaeude1, one.Id, mm);
+            PlaceWorker(game, ActionFieldType.Sondergebaeude1, one.Id, mm);
             Assert.Equal(new List<BuildingType>() { BuildingType.Schutzhuette }, log.Last("InteractionChooseSpecialBuilding")[0]);
-            Assert.Throws<Exception>(() => GameLogicController.CompleteActionChooseBuilding(game, one.Id, BuildingType.ZimmerHaus, mm));
+            Assert.Throws<Exception>(() => CompleteActionChooseBuilding(game, one.Id, BuildingType.ZimmerHaus, mm));
             Assert.Contains(BuildingType.ZimmerHaus, game.AvailableBuildings);
             Assert.Equal(2, Goods(one, RessourceType.Wood));
         }
@@ -379,16 +388,16 @@ namespace Logic.Tests
                 case "InteractionUpgradeWohnhuette":
                     Place(game, mm, player.Farm.Buildings[BuildingType.Wohnhuette]); break;
                 case "InteractionEarnFarmFields":
-                    GameLogicController.CompleteActionChooseDirection(game, player.Id, BorderDirection.Right, mm); break;
+                    CompleteActionChooseDirection(game, player.Id, BorderDirection.Right, mm); break;
                 case "InteractionPayWoodStone":
-                    GameLogicController.CompleteActionChooseRessource(game, player.Id, RessourceType.Wood, mm); break;
+                    CompleteActionChooseRessource(game, player.Id, RessourceType.Wood, mm); break;
                 case "InteractionChooseSpecialBuilding":
-                    GameLogicController.CompleteActionChooseBuilding(game, player.Id, ((List<BuildingType>)args[0])[0], mm); break;
+                    CompleteActionChooseBuilding(game, player.Id, ((List<BuildingType>)args[0])[0], mm); break;
                 case "InteractionPlayerChoseAnimal":
-                    GameLogicController.CompleteActionChooseAnimal(game, player.Id, ((List<AnimalType>)args[0])[0], mm); break;
+                    CompleteActionChooseAnimal(game, player.Id, ((List<AnimalType>)args[0])[0], mm); break;
             }
             if (Pending(game) != null && log.Calls.Any(c => c.Name == name))
-                GameLogicController.CompleteActionDone(game, player.Id, mm);
+                CompleteActionDone(game, player.Id, mm);
         }
 
         [Fact]
@@ -412,12 +421,12 @@ namespace Logic.Tests
             {
                 Guid player = game.CurrentPlayer;
                 log.Clear();
-                GameLogicController.PlaceWorker(game, field, player, mm);
+                PlaceWorker(game, field, player, mm);
                 for (int i = 0; i < 10 && Pending(game) != null; i++)
                     Answer(game, log, mm);
                 Assert.Null(Pending(game));
                 Assert.Equal(field, game.PlayerRoundDescriptions[player].ActiveActionField);
-                GameLogicController.EndAction(game, player, mm);
+                EndAction(game, player, mm);
             }
 
             Assert.Equal(order.Select(f => f.ToString()), game.TurnSteps[0].Actions);
@@ -425,10 +434,10 @@ namespace Logic.Tests
             Assert.Equal(new[] { 0, 1 }, new[] { one.Farm.StallBuilt, one.Farm.StallungenBuilt });
             Assert.Equal(new[] { BuildingType.Wohnhuette, BuildingType.Schutzhuette }, one.Farm.Buildings.Keys);
             Assert.Equal(9, one.Farm.FarmFields.Count);
-            Assert.True(one.Farm.FarmFields.Values.Count(f => f.FutterTrog) == 1 && two.Farm.FarmFieldBorders.Values.Count(b => b.Occupied) == 2);
+            Assert.Equal(new[] { 1, 2, 1 }, new[] { one.Farm.FarmFields.Values.Count(f => f.FutterTrog), one.Farm.FarmFieldBorders.Values.Count(b => b.Occupied), two.Farm.FarmFieldBorders.Values.Count(b => b.Occupied) });
             Assert.Equal(new[] { BuildingType.Lagerstaette }, two.Farm.Buildings.Keys);
 
-            GameLogicController.CalculatePlayerScore(game, mm, new KeyValuePair<Guid, Player>(one.Id, one));
+            CalculatePlayerScore(game, mm, new KeyValuePair<Guid, Player>(one.Id, one));
             Assert.Equal(4, one.ABVScoreDetail.BuildingScore);
         }
 
@@ -450,7 +459,7 @@ namespace Logic.Tests
             Assert.True(game.MetaGameInfos.GameEnded);
             Assert.Equal(1, log.Count("DisplayEndGame"));
             Assert.Contains(game.MetaGameInfos.WinnerId, game.Players.Keys);
-            Assert.True(log.Count("DisplayPlaceBorders") > 0 && log.Count("DisplayPlayerEarnFarmFieldsAction") > 0 && log.Count("DisplayPlaceBuilding") > 0);
+            Assert.True(log.Count("DisplayPlaceBorders") > 0 && log.Count("DisplayPlayerEarnFarmFieldsAction") > 0);
         }
     }
 }

@@ -7,6 +7,8 @@ using garvoVo.Logic.ABV.AI;
 using garvoVo.Logic.ABV.Controllers;
 using garvoVo.Logic.ABV.Model;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Logic.Tests
 {
     /// <summary>

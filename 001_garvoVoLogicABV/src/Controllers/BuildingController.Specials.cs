@@ -10,7 +10,10 @@ namespace garvoVo.Logic.ABV.Controllers
     {
         private static readonly List<AnimalType> AllAnimals = new List<AnimalType>() { AnimalType.Sheep, AnimalType.Pig, AnimalType.Cow, AnimalType.Horse };
 
-        /// <summary>The selectable special buildings, figures of rules-facts §8.</summary>
+        /// <summary>
+        /// The selectable special buildings, figures of rules-facts §8. A free trough or border
+        /// is Repeatable so that Done may leave it unused.
+        /// </summary>
         private static Building CreateSpecialBuilding(BuildingType type)
         {
             Building building;
@@ -82,14 +85,14 @@ namespace garvoVo.Logic.ABV.Controllers
                     return building;
                 case BuildingType.Hofbrunnen:
                     building = Create(type, 0, 0, Cost(wood: 1, stone: 2));
-                    PlaceFutterTrogAction freeTrough = new PlaceFutterTrogAction() { FreeAmount = 1 };
+                    PlaceFutterTrogAction freeTrough = new PlaceFutterTrogAction() { FreeAmount = 1, Repeatable = true };
                     freeTrough.Preconditions.Add(new RoundRangePrecondition() { FirstRound = 6, LastRound = 8 });
                     freeTrough.Preconditions.Add(new FreeFutterTrogFieldPrecondition());
                     building.OnTurnActions.Add(freeTrough);
                     return building;
                 case BuildingType.Reiterhof:
                     building = Create(type, 2, AnimalType.Horse, 2, Cost(wood: 2, stone: 3));
-                    PlaceBorderAction freeBorder = new PlaceBorderAction() { FreeAmount = 1 };
+                    PlaceBorderAction freeBorder = new PlaceBorderAction() { FreeAmount = 1, Repeatable = true };
                     freeBorder.Preconditions.Add(new AnimalBornPrecondition() { AnimalType = AnimalType.Horse });
                     freeBorder.Preconditions.Add(new FreeBorderSpacePrecondition());
                     building.AfterReproductionActions.Add(new OptionalAction() { LocaCode = "OptionalReiterhof", Actions = { freeBorder } });

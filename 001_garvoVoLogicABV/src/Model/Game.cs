@@ -6,7 +6,7 @@ using garvoVo.Logic.ABV.Model.Actions;
 
 namespace garvoVo.Logic.ABV.Model
 {
-    public class Game
+    public class Game : IBaseGameBase
     {
         public Guid Id { get; set; }
         public Guid PlayerOneID { get; set; }

@@ -116,11 +116,16 @@ namespace garvoVo.Logic.ABV.Model.Actions
             AnimalType animal = game.PlayerRoundDescriptions[player.Id].SelectedAnimal;
             if (!Offered(player).Contains(animal))
                 throw new Exception("Animal " + animal + " can't be paid");
-            // An animal in hand goes first, else one leaves the farm.
+            // An animal in hand goes first, else one leaves the farm; DisplayPayAnimal shows both.
             if (player.Farm.RessourcePool.Animals[animal] == player.Farm.PlacedAnimals[animal])
             {
                 FarmField field = player.Farm.FarmFields.Values.First(f => f.CurrentAnimalsPresent.ContainsKey(animal));
-                GameLogicController.RemoveAnimal(game, player.Id, animal, field.Id, 1, messageManager);
+                player.Farm.PlacedAnimals[animal]--;
+                if (--field.CurrentAnimalsPresent[animal] == 0)
+                {
+                    field.CurrentAnimalsPresent.Remove(animal);
+                    FarmController.RecalculateFarm(game, player.Farm);
+                }
             }
             player.Farm.RessourcePool.Animals[animal]--;
             paid.Add(animal);

@@ -8,8 +8,8 @@ namespace garvoVo.Logic.ABV.Model.Actions
 {
     /// <summary>
     /// The player places borders (answer: border ids). The free ones first, each further one
-    /// costs the PayDictionary. A repeatable action asks again after each answer until the
-    /// player sends Done; another one asks again only while free borders are left.
+    /// costs the PayDictionary. While the player can place another, a repeatable action asks
+    /// again after each answer until he sends Done; another one only while free ones are left.
     /// </summary>
     public class PlaceBorderAction : ActionBase
     {
@@ -162,9 +162,12 @@ namespace garvoVo.Logic.ABV.Model.Actions
         public override ActionType ActionType { get { return ActionType.PlaceBuilding; } }
         public BuildingType BuildingType { get; set; }
 
-        private FreeFieldPrecondition Placement
+        /// <summary>A field without building; beside the Wohnhuette for the ZimmerHaus, in the row a building needs room in (Hofladen).</summary>
+        private bool Fits(Game game, Player player, FarmField field)
         {
-            get { return new FreeFieldPrecondition() { BesideWohnhuette = BuildingType == BuildingType.ZimmerHaus }; }
+            if (!new FreeFieldPrecondition() { BesideWohnhuette = BuildingType == BuildingType.ZimmerHaus }.Fits(game, player, field))
+                return false;
+            return game.AllBuildings[BuildingType].BuildAction.Preconditions.OfType<RowEmptySpacePrecondition>().All(r => r.Row == field.Y);
         }
 
         public override void Execute(Game game, Player player, IABVMessageManager messageManager)
@@ -176,7 +179,7 @@ namespace garvoVo.Logic.ABV.Model.Actions
         public override void Complete(Game game, Player player, IABVMessageManager messageManager)
         {
             List<int> ids = game.PlayerRoundDescriptions[player.Id].SelectedObjIDs;
-            if (ids.Count != 1 || !player.Farm.FarmFields.ContainsKey(ids[0]) || !Placement.Fits(game, player, player.Farm.FarmFields[ids[0]]))
+            if (ids.Count != 1 || !player.Farm.FarmFields.ContainsKey(ids[0]) || !Fits(game, player, player.Farm.FarmFields[ids[0]]))
                 throw new Exception(BuildingType + " can't be placed on " + string.Join(", ", ids));
 
             player.Farm.FarmFields[ids[0]].Building = BuildingType;
@@ -291,8 +294,10 @@ namespace garvoVo.Logic.ABV.Model.Actions
         public override ActionType ActionType { get { return ActionType.UpgradeStall; } }
         public BuildingType BuildingType { get; set; } = BuildingType.Stallung;
 
-        private List<int> toPay = new List<int>();
-        private List<int> upgraded = new List<int>();
+        /// <summary>The chosen stalls still to be paid in this use.</summary>
+        public List<int> FieldsToPay { get; set; } = new List<int>();
+        /// <summary>The stalls upgraded since the player last chose.</summary>
+        public List<int> Upgraded { get; set; } = new List<int>();
 
         public override void Execute(Game game, Player player, IABVMessageManager messageManager)
         {
@@ -300,8 +305,8 @@ namespace garvoVo.Logic.ABV.Model.Actions
             if (game.PlayerRoundDescriptions[player.Id].ActionToComplete != this)
             {
                 action = (UpgradeStallAction)Copy();
-                action.toPay = new List<int>();
-                action.upgraded = new List<int>();
+                action.FieldsToPay = new List<int>();
+                action.Upgraded = new List<int>();
             }
             if (action.Upgradable(game, player) == 0)
                 Followup(game, player, messageManager);
@@ -315,20 +320,20 @@ namespace garvoVo.Logic.ABV.Model.Actions
             if (description.ReplyType == ReplyType.RessourceReply)
             {
                 PayWoodStoneAction.PayWoodOrStone(game, player, Price(game), messageManager);
-                FarmField field = player.Farm.FarmFields[toPay[0]];
-                toPay.RemoveAt(0);
+                FarmField field = player.Farm.FarmFields[FieldsToPay[0]];
+                FieldsToPay.RemoveAt(0);
                 field.Building = BuildingType.Stallung;
                 player.Farm.StallBuilt--;
                 player.Farm.StallungenBuilt++;
-                upgraded.Add(field.Id);
-                if (toPay.Count > 0)
+                Upgraded.Add(field.Id);
+                if (FieldsToPay.Count > 0)
                 {
                     Ask(game, player, messageManager);
                     return;
                 }
                 FarmController.RecalculateFarm(game, player.Farm);
-                messageManager.DisplayUpgradeStalls(BuildingType, player.Id, upgraded);
-                upgraded = new List<int>();
+                messageManager.DisplayUpgradeStalls(BuildingType, player.Id, Upgraded);
+                Upgraded = new List<int>();
                 if (Upgradable(game, player) > 0)
                     Ask(game, player, messageManager);
                 else
@@ -342,7 +347,7 @@ namespace garvoVo.Logic.ABV.Model.Actions
                 throw new Exception("Stalls " + string.Join(", ", ids) + " can't become " + BuildingType);
             if (BuildingType == BuildingType.Stallung)
             {
-                toPay = new List<int>(ids);
+                FieldsToPay = new List<int>(ids);
                 Ask(game, player, messageManager);
                 return;
             }
@@ -373,7 +378,7 @@ namespace garvoVo.Logic.ABV.Model.Actions
 
         private void Ask(Game game, Player player, IABVMessageManager messageManager)
         {
-            if (toPay.Count > 0)
+            if (FieldsToPay.Count > 0)
             {
                 WaitForAnswer(game, player, ReplyType.RessourceReply);
                 messageManager.InteractionPayWoodStone(Price(game), player.Id, game.PlayerRoundDescriptions[player.Id].ActiveActionField);
