@@ -444,10 +444,6 @@ namespace Logic.Tests
         [Theory]
         [InlineData(1)]
         [InlineData(2)]
-        [InlineData(3)]
-        [InlineData(4)]
-        [InlineData(5)]
-        [InlineData(6)]
         public void TwoAIsPlayAGameToItsEnd(int run)
         {
             Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);

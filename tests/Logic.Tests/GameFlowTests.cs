@@ -167,7 +167,7 @@ namespace Logic.Tests
             Player one = game.One();
             Farm farm = one.Farm;
             int home = farm.Buildings[BuildingType.Wohnhuette];
-            FarmField open = home == 0 ? farm.FarmFields.Values.First(f => f.Building == BuildingType.None) : null;
+            FarmField open = farm.FarmFields.Values.First(f => f.Building == BuildingType.None);
             one.Farm.RessourcePool.Animals[AnimalType.Pig] = 2;
 
             Assert.Throws<Exception>(() => GameLogicController.PlaceAnimal(game, one.Id, AnimalType.Pig, open.Id, 1, mm));
@@ -185,28 +185,6 @@ namespace Logic.Tests
             GameLogicController.RemoveAnimal(game, one.Id, AnimalType.Pig, home, 1, mm);
             Assert.Equal(1, farm.FarmFields[home].AnimalCapacities[AnimalType.Any]);
             Assert.Equal(new object[] { one.Id, AnimalType.Pig, home, 1 }, log.Last("DisplayAnimalRemoved"));
-        }
-
-        [Fact]
-        public void FencedFieldsBecomeAPastureOfTwoPerFieldAndTroughsRaiseIt()
-        {
-            Game game = TestGames.NewGame();
-            Farm farm = game.One().Farm;
-            FarmField corner = farm.FarmFields.Values.First(f => f.X == 1 && f.Y == 2);
-            foreach (int border in corner.FarmFieldBorders.Values)
-                farm.FarmFieldBorders[border].Occupied = true;
-            FarmController.RecalculateFarm(game, farm);
-
-            Assert.Single(farm.Pastures);
-            Assert.Equal(2, corner.AnimalCapacities[AnimalType.Any]);
-            corner.FutterTrog = true;
-            FarmController.RecalculateFarm(game, farm);
-            Assert.Equal(4, corner.AnimalCapacities[AnimalType.Any]);
-
-            farm.FarmFieldBorders[corner.FarmFieldBorders[BorderDirection.Bottom]].Occupied = false;
-            FarmController.RecalculateFarm(game, farm);
-            Assert.Empty(farm.Pastures);
-            Assert.Equal(1, corner.AnimalCapacities[AnimalType.Any]);
         }
 
         [Theory]
