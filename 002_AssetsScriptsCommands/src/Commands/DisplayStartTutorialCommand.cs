@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Assets.Scripts.Commands
 {
     /// <summary>
-    /// Starts the tutorial at a checkpoint. For now it only logs the checkpoint.
+    /// Shows where the tutorial starts: the checkpoint is written to the log.
     /// </summary>
     public class DisplayStartTutorialCommand : ICommand
     {
