@@ -77,25 +77,13 @@ public abstract class DisplayStartGameCommandBase<TGame, TPlayer, TStats> : ICom
 
     protected abstract GameData<TGame, TPlayer, TStats> CreateGameData();
 
-    public Promise<Exception> Execute()
+    public Promise<Exception> Execute() => CommandBases.Run(() =>
     {
-        var def = new Deferred<Exception>();
-        try
-        {
-            var gameData = CreateGameData();
-            gameData.AiPlayers.AddRange(aiplayers);
-            gameData.LocalPlayers.AddRange(localplayers);
-            zfMonoBehaviourSingleton<GameHolderBase<TGame, TPlayer, TStats>>._.AddGame(gameId, gameData);
-            zfMonoBehaviourSingleton<MenuScreenManagerBase<TGame, TPlayer, TStats>>._.ShowGameScreen(gameData);
-            GameLogicRegistry.Get<TGame, TPlayer, TStats>().StartGame(gameData.Data, UnityEngine.Object.FindObjectOfType<IMessageManagerBase>());
-            def.Resolve();
-        }
-        catch (Exception e)
-        {
-            def.Reject(e);
-        }
-        return def.Promise();
-    }
+        var gameData = CreateGameData();
+        gameData.AiPlayers.AddRange(aiplayers);
+        gameData.LocalPlayers.AddRange(localplayers);
+        CommandBases.Start(gameId, gameData);
+    });
 }
 
 /// <summary>Readies the screen of a known game for play, showing the game first when it is not the current one.</summary>
@@ -161,13 +149,7 @@ public abstract class DisplayReplayGameCommandBase<TGame, TPlayer, TStats> : ICo
 
     protected abstract GameData<TGame, TPlayer, TStats> CreateGameData();
 
-    public Promise<Exception> Execute() => CommandBases.Run(() =>
-    {
-        var gameData = CreateGameData();
-        zfMonoBehaviourSingleton<GameHolderBase<TGame, TPlayer, TStats>>._.AddGame(data.GameId, gameData);
-        zfMonoBehaviourSingleton<MenuScreenManagerBase<TGame, TPlayer, TStats>>._.ShowGameScreen(gameData);
-        GameLogicRegistry.Get<TGame, TPlayer, TStats>().StartGame(gameData.Data, UnityEngine.Object.FindObjectOfType<IMessageManagerBase>());
-    });
+    public Promise<Exception> Execute() => CommandBases.Run(() => CommandBases.Start(data.GameId, CreateGameData()));
 }
 
 /// <summary>Makes a known game the current one and shows it.</summary>
@@ -196,6 +178,14 @@ public interface IGameHolder
 static class CommandBases
 {
     internal static IGameHolder Holder() => UnityEngine.Object.FindObjectOfType<IGameHolder>();
+
+    /// <summary>Makes the game the holder's current one, shows it and starts play through the registered logic.</summary>
+    internal static void Start<TGame, TPlayer, TStats>(Guid gameId, GameData<TGame, TPlayer, TStats> gameData)
+    {
+        zfMonoBehaviourSingleton<GameHolderBase<TGame, TPlayer, TStats>>._.AddGame(gameId, gameData);
+        zfMonoBehaviourSingleton<MenuScreenManagerBase<TGame, TPlayer, TStats>>._.ShowGameScreen(gameData);
+        GameLogicRegistry.Get<TGame, TPlayer, TStats>().StartGame(gameData.Data, UnityEngine.Object.FindObjectOfType<IMessageManagerBase>());
+    }
 
     internal static Promise<Exception> Run(Action step)
     {

@@ -13,8 +13,7 @@ public static class Run
 
 public class SoundManager : MonoBehaviourSingleton<SoundManager>
 {
-    public string LastClip { get; private set; }
-    public void Play(string clipName) => LastClip = clipName;
+    public void Play(string clipName) { }
 }
 
 public class ProfileManagerBase
@@ -146,13 +145,10 @@ namespace Assets._GarvoVoLibs.Net.SignalRHubs
     {
         public GameServer Server { get; }
         public string Prefix { get; }
-        public Assembly MessageAssembly { get; }
-
-        public HubConnection(GameServer server, string prefix, Assembly messageAssembly)
+        public HubConnection(GameServer server, string prefix)
         {
             Server = server;
             Prefix = prefix;
-            MessageAssembly = messageAssembly;
         }
 
         public Promise<object, Exception> Invoke(string method, object signal) => Server.Receive($"{Prefix}.{method}", signal);
@@ -180,7 +176,7 @@ namespace Assets._GarvoVoLibs.Net.SignalRHubs
 
         public void SetConnection<THub>(Assembly messageAssembly, string prefix, THub hub) where THub : IGameHubBase
         {
-            hub.Connection = new HubConnection(Server, prefix, messageAssembly);
+            hub.Connection = new HubConnection(Server, prefix);
         }
     }
 }

@@ -102,12 +102,6 @@ namespace garvoVo.Logic.ABV.Controllers
             }
         }
 
-        private static Building WithScoreAction(Building building, IAction scoreAction)
-        {
-            building.ScoreActions.Add(scoreAction);
-            return building;
-        }
-
         /// <summary>A building that holds the given number of animals of one kind.</summary>
         private static Building Create(BuildingType type, int score, AnimalType animal, int capacity, IAction buildAction)
         {

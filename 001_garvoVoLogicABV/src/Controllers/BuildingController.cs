@@ -44,10 +44,11 @@ namespace garvoVo.Logic.ABV.Controllers
                 case BuildingType.Schutzhuette:
                     building = Create(type, 0, 1, Cost(wood: 2, stone: 1));
                     building.BuildAction.Preconditions.Add(new FreeFieldPrecondition());
-                    building.OnBuildActions.Add(new EarnChosenAnimalAction() { AnimalTypes = { AnimalType.Sheep, AnimalType.Pig, AnimalType.Cow, AnimalType.Horse } });
+                    building.OnBuildActions.Add(new EarnChosenAnimalAction() { AnimalTypes = AllAnimals });
                     return building;
                 case BuildingType.Lagerstaette:
-                    building = WithScoreAction(Create(type, 0, 0, Cost(wood: 2, reed: 1)), new ScorePerRessourceAction() { ScorePerRessource = 0.5f });
+                    building = Create(type, 0, 0, Cost(wood: 2, reed: 1));
+                    building.ScoreActions.Add(new ScorePerRessourceAction() { ScorePerRessource = 0.5f });
                     building.ReplacesWohnhuette = true;
                     return building;
                 case BuildingType.Liegestallung:

@@ -151,7 +151,7 @@ namespace garvoVo.Logic.ABV.Controllers
             field.AnimalCapacities.Clear();
             if (field.FutterTrog)
                 field.AnimalCapacities[AnimalType.Any] = 1;
-            else if (field.FarmFieldBorders.Values.Select(b => farm.FarmFieldBorders[b].GetOtherFarmField(field, farm.FarmFields)).Any(f => f != null && f.Building == BuildingType.Gestuet))
+            else if (field.Neighbours(farm).Any(f => f.Building == BuildingType.Gestuet))
                 field.AnimalCapacities[AnimalType.Horse] = 2;
             KeepPresentAnimal(field);
         }

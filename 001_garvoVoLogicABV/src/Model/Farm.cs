@@ -60,6 +60,12 @@ namespace garvoVo.Logic.ABV.Model
         {
             return farm.FarmFieldBorders[FarmFieldBorders[BorderDirection.Top]].GetOtherFarmField(this, farm.FarmFields);
         }
+
+        /// <summary>The fields beside this one, up to four.</summary>
+        public IEnumerable<FarmField> Neighbours(Farm farm)
+        {
+            return FarmFieldBorders.Values.Select(b => farm.FarmFieldBorders[b].GetOtherFarmField(this, farm.FarmFields)).Where(f => f != null);
+        }
     }
 
     /// <summary>

@@ -40,21 +40,8 @@ namespace Assets.Scripts.Commands
                 Debug.Log(player.Name + " places " + amount + " " + animalType + " on field " + targetField);
                 MainGameScreenManager._.UpdateHUDInfos(true);
 
-                var isAi = (game.IsLocal && game.AiPlayers.Contains(playerId)) || (AIHolderBase<IAIObject<IabvAI>, IabvAI>._.AlwaysAI && game.LocalPlayers.Contains(playerId));
-                // Once the game has ended, nobody is asked for anything more.
-                if (isAi && !(autoplaced || game.Data.MetaGameInfos.GameEnded))
-                {
-                    var ai = AIHolderBase<IAIObject<IabvAI>, IabvAI>._.SelectedAI(playerId == game.Data.PlayerOneID ? 0 : 1);
-                    var phase = game.Data.GamePhase;
-                    if (phase == GamePhase.Breed1 || phase == GamePhase.Breed2 || phase == GamePhase.ExtraBreed)
-                    {
-                        ai.AI.DoBreedingPhase(game.Data, player, MessageManager._);
-                    }
-                    else
-                    {
-                        ai.AI.DoActionDone(game.Data, player, MessageManager._);
-                    }
-                }
+                if (!autoplaced)
+                    ContinuePlacing(game, player);
 
                 def.Resolve();
             }
@@ -63,6 +50,23 @@ namespace Assets.Scripts.Commands
                 def.Reject(e);
             }
             return def.Promise();
+        }
+
+        /// <summary>
+        /// An AI that moved animals itself goes on placing: in breeding as in its breeding turn,
+        /// otherwise as at the end of its action. Once the game has ended, nobody is asked.
+        /// </summary>
+        internal static void ContinuePlacing(GameData<Game, Player, Statistics> game, Player player)
+        {
+            var isAi = (game.IsLocal && game.AiPlayers.Contains(player.Id)) || (AIHolderBase<IAIObject<IabvAI>, IabvAI>._.AlwaysAI && game.LocalPlayers.Contains(player.Id));
+            if (!isAi || game.Data.MetaGameInfos.GameEnded)
+                return;
+            var ai = AIHolderBase<IAIObject<IabvAI>, IabvAI>._.SelectedAI(player.Id == game.Data.PlayerOneID ? 0 : 1);
+            var phase = game.Data.GamePhase;
+            if (phase == GamePhase.Breed1 || phase == GamePhase.Breed2 || phase == GamePhase.ExtraBreed)
+                ai.AI.DoBreedingPhase(game.Data, player, MessageManager._);
+            else
+                ai.AI.DoActionDone(game.Data, player, MessageManager._);
         }
     }
 }

@@ -9,8 +9,7 @@ using UnityEngine;
 namespace Assets.Scripts.Commands
 {
     /// <summary>
-    /// Shows animals removed from a farm field. When an AI removed them, the AI goes on placing: in
-    /// breeding as in its breeding turn, otherwise as at the end of its action.
+    /// Shows animals removed from a farm field. When an AI removed them, the AI goes on placing.
     /// </summary>
     public class DisplayAnimalRemovedCommand : ICommand
     {
@@ -37,21 +36,7 @@ namespace Assets.Scripts.Commands
                 Debug.Log(player.Name + " removes " + amount + " " + animalType + " from field " + targetField);
                 MainGameScreenManager._.UpdateHUDInfos(true);
 
-                var isAi = (game.IsLocal && game.AiPlayers.Contains(playerId)) || (AIHolderBase<IAIObject<IabvAI>, IabvAI>._.AlwaysAI && game.LocalPlayers.Contains(playerId));
-                // Once the game has ended, nobody is asked for anything more.
-                if (isAi && !game.Data.MetaGameInfos.GameEnded)
-                {
-                    var ai = AIHolderBase<IAIObject<IabvAI>, IabvAI>._.SelectedAI(playerId == game.Data.PlayerOneID ? 0 : 1);
-                    var phase = game.Data.GamePhase;
-                    if (phase == GamePhase.Breed1 || phase == GamePhase.Breed2 || phase == GamePhase.ExtraBreed)
-                    {
-                        ai.AI.DoBreedingPhase(game.Data, player, MessageManager._);
-                    }
-                    else
-                    {
-                        ai.AI.DoActionDone(game.Data, player, MessageManager._);
-                    }
-                }
+                DisplayAnimalPlacedCommand.ContinuePlacing(game, player);
 
                 def.Resolve();
             }

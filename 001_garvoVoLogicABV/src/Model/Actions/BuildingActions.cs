@@ -322,13 +322,4 @@ namespace garvoVo.Logic.ABV.Model.Actions
             Followup(game, player, messageManager);
         }
     }
-
-    internal static class FarmFieldNeighbours
-    {
-        /// <summary>The fields beside this one, up to four.</summary>
-        public static IEnumerable<FarmField> Neighbours(this FarmField field, Farm farm)
-        {
-            return field.FarmFieldBorders.Values.Select(b => farm.FarmFieldBorders[b].GetOtherFarmField(field, farm.FarmFields)).Where(f => f != null);
-        }
-    }
 }

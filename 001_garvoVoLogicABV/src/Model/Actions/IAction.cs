@@ -7,7 +7,7 @@ namespace garvoVo.Logic.ABV.Model.Actions
 {
     public enum ActionType
     {
-        TakeRessourcePool, GainStartPlayer, EarnRessource, EarnAnimal, PayRessource, PayWoodStone, PlaceBorder,
+        TakeRessourcePool, GainStartPlayer, EarnRessource, PayRessource, PayWoodStone, PlaceBorder,
         EarnFarmFields, PlaceFutterTrog, PlaceBuilding, UpgradeStall, ChooseSpecialBuilding, EarnChosenAnimal,
         Optional, AdditionalReproduction, ScorePerRessource, ScorePerNeighbourFieldWithBuilding, ScoreByMinAnimals,
         LostScorePerBuildingInRow, SetMinAnimalToReproduce, AddAnimalCapacitiesToFreeNeighbours,

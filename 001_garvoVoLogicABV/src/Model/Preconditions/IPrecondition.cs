@@ -6,7 +6,7 @@ namespace garvoVo.Logic.ABV.Model.Preconditions
     public enum PreconditionType
     {
         HasRessources, FreeBorderSpace, FreeFutterTrogField, RowEmptySpace, EarnFarmFieldsLeft, StallLeft,
-        FreeField, HasStall, StallOrStallungen, SpecialBuildingAffordable, RoundRange, HasAnimals, AnimalBorn,
+        FreeField, HasStall, SpecialBuildingAffordable, RoundRange, HasAnimals, AnimalBorn,
         LastRound, WoodOrStone
     }
 
