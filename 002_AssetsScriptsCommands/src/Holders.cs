@@ -5,8 +5,8 @@ using Assets.Scripts.AIBehaveRuntime;
 /// <summary>The holder of the client's games; MessageManager calls it GameHolder.</summary>
 public class MainGameHolder : GameHolderBase<Game, Player, Statistics>
 {
-    public static new MainGameHolder Instance => zfMonoBehaviourSingleton<MainGameHolder>.Instance;
-    public static new MainGameHolder _ => Instance;
+    public static new MainGameHolder Instance { get { return zfMonoBehaviourSingleton<MainGameHolder>.Instance; } }
+    public static new MainGameHolder _ { get { return Instance; } }
 }
 
 namespace Assets.Scripts.AIBehaveRuntime
@@ -22,10 +22,8 @@ namespace Assets.Scripts.AIBehaveRuntime
     {
         readonly IAIObject<IabvAI>[] seats = { new AIObject(new ABVTemplateAI()), new AIObject(new ABVHannoAI()) };
 
-        public static new AIHolder Instance => zfMonoBehaviourSingleton<AIHolder>.Instance;
+        public static new AIHolder Instance { get { return zfMonoBehaviourSingleton<AIHolder>.Instance; } }
 
-        public void SetAI(int seat, IabvAI ai) => seats[seat] = new AIObject(ai);
-
-        public override IAIObject<IabvAI> SelectedAI(int seat) => seats[seat];
+        public override IAIObject<IabvAI> SelectedAI(int seat) { return seats[seat]; }
     }
 }

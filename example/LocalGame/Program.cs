@@ -6,7 +6,6 @@ using Assets.Scripts.Commands.Displays;
 using Assets.Scripts.GameScreen;
 using garvoVo.BaseLogic.BaseModel;
 using garvoVo.BaseLogic.Controllers;
-using garvoVo.Logic.ABV.AI;
 using garvoVo.Logic.ABV.Controllers;
 using garvoVo.Logic.ABV.Model;
 
@@ -17,9 +16,7 @@ new MenuManager();
 new MainGameScreenManager();
 new LPManager();
 new SRManager();
-var aiHolder = new AIHolder();
-aiHolder.SetAI(0, new ABVTemplateAI());
-aiHolder.SetAI(1, new ABVHannoAI());
+new AIHolder();
 
 GameLogicRegistry.Register(new GameLogicController());
 messageManager.Start();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.AIBehaveRuntime;
-using Assets.Scripts.Commands;
 using Assets.Scripts.GameScreen;
 using garvoVo.Logic.ABV.Model;
 using Promises;
@@ -26,23 +25,27 @@ namespace Client.Tests
             }
         }
 
-        static void AssertEndShown(Game game, DisplayEndGameCommand before)
+        static void AssertEnded()
         {
-            var end = DisplayEndGameCommand.Last;
-            Assert.NotSame(before, end);
+            var game = MainGameHolder.Instance.GetCurrentGameData().Data;
             Assert.True(game.MetaGameInfos.GameEnded);
-            Assert.Equal(game.Players[P1].Score, end.TotalPlayer1Score);
-            Assert.Equal(game.Players[P2].Score, end.TotalPlayer2Score);
-            Assert.Contains(end.WinnerId, new[] { P1, P2 });
+            Assert.Equal(game.Players[P1].Score > game.Players[P2].Score ? P1 : P2, game.MetaGameInfos.WinnerId);
+            foreach (var player in game.Players.Values)
+            {
+                var detail = player.ABVScoreDetail;
+                float total = detail.BuildingScore + detail.FarmFieldsFullScore;
+                foreach (var score in detail.AnimalCountScores.Values) total += score;
+                foreach (var score in detail.AnimalBonusScores.Values) total += score;
+                Assert.Equal(total, player.Score);
+            }
         }
 
         [Fact]
         public void TwoAIsPlayALocalGameToTheEndScreen()
         {
             Reset();
-            var before = DisplayEndGameCommand.Last;
             var game = StartLocalGame(new[] { P1, P2 }, new Guid[0]);
-            AssertEndShown(game, before);
+            AssertEnded();
             Assert.Equal(game.FinalRoundIndex, game.CurrentRound);
         }
 
@@ -51,9 +54,8 @@ namespace Client.Tests
         {
             Reset();
             AIHolder.Instance.AlwaysAI = true;
-            var before = DisplayEndGameCommand.Last;
-            var game = StartLocalGame(new Guid[0], new[] { P1, P2 });
-            AssertEndShown(game, before);
+            StartLocalGame(new Guid[0], new[] { P1, P2 });
+            AssertEnded();
         }
 
         [Fact]
@@ -62,7 +64,7 @@ namespace Client.Tests
             Reset();
             var game = StartLocalGame(new[] { P2 }, new[] { P1 });
             var screen = MainGameScreenManager._;
-            Assert.Equal(new ScreenChoice(P1, "PlaceWorker", "choose an action field"), screen.PendingChoice);
+            Assert.Equal((P1, "PlaceWorker", "choose an action field"), (screen.PendingChoice.PlayerId, screen.PendingChoice.Name, screen.PendingChoice.Details));
             int fields = game.Players[P1].Farm.FarmFields.Count;
 
             MessageManager._.RequestPlaceWorker(P1, ActionFieldType.Erweitern);

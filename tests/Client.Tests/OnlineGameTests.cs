@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using _GarvoVoLibs;
 using _GarvoVoSharedScripts;
@@ -41,6 +42,7 @@ namespace Client.Tests
         static Game Current => MainGameHolder.Instance.GetCurrentGameData().Data;
         static GameServer Server => SRManager._.Server;
         static ScreenChoice Choice => MainGameScreenManager._.PendingChoice;
+        static (Guid, string, string) Shown => (Choice.PlayerId, Choice.Name, Choice.Details);
 
         [Fact]
         public void LocalMovesGoThroughTheHubAndRemoteMovesComeAsMessages()
@@ -48,7 +50,7 @@ namespace Client.Tests
             Reset();
             var gameId = StartOnlineGame();
             var game = Current;
-            Assert.Equal(new ScreenChoice(P1, "PlaceWorker", "choose an action field"), Choice);
+            Assert.Equal((P1, "PlaceWorker", "choose an action field"), Shown);
             int wood = game.Players[P1].Farm.RessourcePool.Ressources[RessourceType.Wood];
 
             MessageManager._.RequestPlaceWorker(P1, ActionFieldType.Holz3);
@@ -68,7 +70,7 @@ namespace Client.Tests
             Assert.True(game.Players[P2].Farm.RessourcePool.Ressources[RessourceType.Stone] > stone);
             Assert.Equal(2, Server.Received.Count);
             Assert.Equal(P1, game.CurrentPlayer);
-            Assert.Equal(new ScreenChoice(P1, "PlaceWorker", "choose an action field"), Choice);
+            Assert.Equal((P1, "PlaceWorker", "choose an action field"), Shown);
         }
 
         [Fact]
@@ -189,7 +191,7 @@ namespace Client.Tests
             MessageManager._.TryDisplay(new DisplayReloadGameCommand(saved, true));
             Assert.Same(saved, Current);
             Assert.True(MainGameScreenManager._.AdditionalCanvas.activeSelf);
-            Assert.Equal(new ScreenChoice(P1, "EarnFarmField", "choose a side"), Choice);
+            Assert.Equal((P1, "EarnFarmField", "choose a side"), Shown);
             int fields = saved.Players[P1].Farm.FarmFields.Count;
             MessageManager._.RequestCompleteActionDirection(P1, BorderDirection.Left);
             Assert.Equal(fields + 3, saved.Players[P1].Farm.FarmFields.Count);
@@ -202,7 +204,7 @@ namespace Client.Tests
             Assert.Equal(wood, game.Players[P1].Farm.RessourcePool.Ressources[RessourceType.Wood]);
             Assert.Equal(3, game.Players[P1].ActionsLeft);
             Assert.Equal(Guid.Empty, game.ActionFields[ActionFieldType.Holz3].OccupiedBy);
-            Assert.Equal(new ScreenChoice(P1, "PlaceWorker", "choose an action field"), Choice);
+            Assert.Equal((P1, "PlaceWorker", "choose an action field"), Shown);
         }
 
         [Fact]
@@ -226,7 +228,7 @@ namespace Client.Tests
             Assert.Equal(GameType.TwoPlayerReplay, gameData.Data.MetaGameInfos.GameType);
             Assert.Equal("Two", gameData.Data.Players[P2].Name);
             Assert.Equal(0, gameData.Data.CurrentRound);
-            Assert.Equal(new ScreenChoice(P1, "PlaceWorker", "choose an action field"), Choice);
+            Assert.Equal((P1, "PlaceWorker", "choose an action field"), Shown);
         }
 
         [Fact]
@@ -256,17 +258,19 @@ namespace Client.Tests
             Reset();
             var background = StartOnlineGame();
             var open = StartOnlineGame();
-            var before = DisplayEndGameCommand.Last;
-
-            LPManager._.Dispatch(new GameEndedBecauseOfDueTimeMessage { GameId = background, WinnerId = 1 }, true);
-            Assert.Same(before, DisplayEndGameCommand.Last);
-
-            LPManager._.Dispatch(new GameEndedBecauseOfDueTimeMessage { GameId = open, WinnerId = 1 }, true);
-            var end = DisplayEndGameCommand.Last;
-            Assert.NotSame(before, end);
-            Assert.Equal(P2, end.WinnerId);
-            Assert.False(end.RegularWin);
-            Assert.False(end.Surrender);
+            var shown = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(shown);
+            try
+            {
+                LPManager._.Dispatch(new GameEndedBecauseOfDueTimeMessage { GameId = background, WinnerId = 1 }, true);
+                Assert.DoesNotContain("Game over", shown.ToString());
+                LPManager._.Dispatch(new GameEndedBecauseOfDueTimeMessage { GameId = open, WinnerId = 1 }, true);
+            }
+            finally { Console.SetOut(console); }
+            Assert.Equal(open, MainGameHolder.Instance.CurrentGameGuid);
+            Assert.Contains("Game over", shown.ToString());
+            Assert.Contains("Winner: Two (time ran out)", shown.ToString());
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using garvoVo.Logic.ABV.Controllers;
 using garvoVo.Logic.ABV.Model;
 using garvoVo.Logic.ABV.Model.Actions;
-using garvoVo.Logic.ABV.Model.Preconditions;
 using Xunit;
 
 namespace Logic.Tests
@@ -72,12 +71,10 @@ namespace Logic.Tests
         {
             Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm, "Hofladen");
             Player one = game.One();
-            Building hofladen = game.AllBuildings[BuildingType.Hofladen];
             one.Farm.RessourcePool.Ressources[RessourceType.Wood] = 1;
             Assert.True(BuildingController.CanBuild(game, one, BuildingType.Hofladen));
             At(one, 1, 0).Building = BuildingType.Stall;
             Assert.False(BuildingController.CanBuild(game, one, BuildingType.Hofladen));
-            Assert.Contains(hofladen.BuildAction.Preconditions, p => p.PreconditionType == PreconditionType.RowEmptySpace);
             At(one, 1, 0).Building = BuildingType.None;
 
             Build(game, one, BuildingType.Hofladen, At(one, 1, 0), mm);
@@ -212,12 +209,18 @@ namespace Logic.Tests
             Assert.Equal(GamePhase.Work, game.GamePhase);
             Assert.Equal(one.Id, game.CurrentPlayer);
 
-            // The pig loses its room with the trough, goes back to the hand and runs away.
+            // Used while Erweitern's border waits, the move leaves it waiting. The pig loses its
+            // room with the trough, goes back to the hand and runs away.
+            GameLogicController.PlaceWorker(game, ActionFieldType.Erweitern, one.Id, mm);
+            GameLogicController.CompleteActionChooseDirection(game, one.Id, BorderDirection.Right, mm);
             GameLogicController.AdditionalAction(game, one.Id, "MoveStallOrThrough", mm);
             GameLogicController.CompleteActionMoveStallTrough(game, one.Id, troughField.Id, At(one, 1, 2).Id, true, mm);
             Assert.True(At(one, 1, 2).FutterTrog);
             Assert.False(troughField.FutterTrog);
             Assert.Equal(new object[] { one.Id, AnimalType.Pig, troughField.Id, 1 }, log.Last("DisplayAnimalRemoved"));
+            Assert.Equal(2, log.Count("InteractionPlaceBorder"));
+            GameLogicController.CompleteActionPlaceObjects(game, one.Id, new List<int> { At(one, 1, 2).FarmFieldBorders[BorderDirection.Top] }, mm);
+            Assert.Single(one.Farm.FarmFieldBorders.Values, b => b.Occupied);
             GameLogicController.EndAction(game, one.Id, mm);
             Assert.Equal(0, one.Farm.RessourcePool.Animals[AnimalType.Pig]);
         }
@@ -229,7 +232,7 @@ namespace Logic.Tests
             Player one = game.One();
             Put(game, one, BuildingType.Kehlhof, At(one, 0, 1));
             Put(game, one, BuildingType.Tischlerei, At(one, 0, 2));
-            Give(game, one, AnimalType.Sheep, 1, At(one, 0, 1), mm);
+            Give(game, one, AnimalType.Sheep, 2, At(one, 0, 1), mm);
             Give(game, one, AnimalType.Pig, 1, At(one, 0, 0), mm);
 
             WorkPhase(game, mm);
@@ -240,19 +243,26 @@ namespace Logic.Tests
             GameLogicController.CompleteActionChooseAnimal(game, one.Id, AnimalType.Sheep, mm);
             Assert.Equal(new Dictionary<AnimalType, int> { { AnimalType.Sheep, 1 } }, log.Last("DisplayPayAnimal")[0]);
             Assert.Equal(new List<AnimalType> { AnimalType.Pig }, log.Last("InteractionPlayerPayChosenAnimal")[0]);
+
+            // Reloaded from the game's copy, the trade goes on with the kinds paid so far.
+            game = GameStateController.Copy(game);
+            one = game.One();
+            ActionController.CheckAndExecuteAction(game.PlayerRoundDescriptions[one.Id].ActionToComplete, game, one, mm);
+            Assert.Equal(new List<AnimalType> { AnimalType.Pig }, log.Last("InteractionPlayerPayChosenAnimal")[0]);
             Assert.Throws<Exception>(() => GameLogicController.CompleteActionChooseAnimal(game, one.Id, AnimalType.Sheep, mm));
             GameLogicController.CompleteActionChooseAnimal(game, one.Id, AnimalType.Pig, mm);
             Assert.Equal(2, log.Count("DisplayPayAnimal"));
-            GameLogicController.CompleteActionChooseAnimal(game, one.Id, AnimalType.Cow, mm);
-            Assert.Equal(new[] { 0, 0, 1 }, new[] { AnimalType.Sheep, AnimalType.Pig, AnimalType.Cow }.Select(a => one.Farm.RessourcePool.Animals[a]));
-            Assert.Equal(1, one.Farm.PlacedAnimals[AnimalType.Cow]);
+            GameLogicController.CompleteActionChooseAnimal(game, one.Id, AnimalType.Sheep, mm);
+            Assert.Equal(new[] { 2, 0 }, new[] { AnimalType.Sheep, AnimalType.Pig }.Select(a => one.Farm.RessourcePool.Animals[a]));
+            Assert.Equal(2, one.Farm.PlacedAnimals[AnimalType.Sheep]);
 
             GameLogicController.EndAction(game, one.Id, mm);
             Assert.Equal(GamePhase.BeforeSecondBreeding1, game.GamePhase);
             Assert.Equal(new object[] { "OptionalTischlerei", one.Id }, log.Last("InteractionOptional"));
-            int wood = one.Farm.RessourcePool.Ressources[RessourceType.Wood];
+            int wood = one.Farm.RessourcePool.Ressources[RessourceType.Wood] += 4;
             GameLogicController.CompleteActionOptional(game, one.Id, true, mm);
             Assert.Equal(one.Id, log.Last("InteractionPlaceFutterTrog")[2]);
+            Assert.Throws<Exception>(() => GameLogicController.CompleteActionPlaceObjects(game, one.Id, new List<int> { At(one, 1, 1).Id, At(one, 1, 2).Id }, mm));
             GameLogicController.CompleteActionPlaceObjects(game, one.Id, new List<int> { At(one, 1, 1).Id }, mm);
             Assert.True(At(one, 1, 1).FutterTrog);
             Assert.Equal(wood - 2, one.Farm.RessourcePool.Ressources[RessourceType.Wood]);

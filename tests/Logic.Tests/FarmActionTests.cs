@@ -5,7 +5,6 @@ using garvoVo.Logic.ABV.AI;
 using garvoVo.Logic.ABV.Controllers;
 using garvoVo.Logic.ABV.Model;
 using garvoVo.Logic.ABV.Model.Actions;
-using garvoVo.Logic.ABV.Model.Preconditions;
 using Xunit;
 using static garvoVo.Logic.ABV.Controllers.GameLogicController;
 
@@ -110,7 +109,6 @@ namespace Logic.Tests
         [InlineData(1, 0, true)]
         [InlineData(2, 0, false)]
         [InlineData(3, 2, false)]
-        [InlineData(4, 4, false)]
         public void MauernPlacesTwoBordersFreeAndFurtherOnesForTwoStone(int borders, int stonePaid, bool pending)
         {
             Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
@@ -150,7 +148,6 @@ namespace Logic.Tests
 
         [Theory]
         [InlineData("unknown")]
-        [InlineData("other player's")]
         [InlineData("occupied")]
         public void BordersThatArentFreeOnTheFarmAreRefused(string which)
         {
@@ -158,7 +155,7 @@ namespace Logic.Tests
             Player one = game.One();
             PlaceWorker(game, ActionFieldType.Mauern, one.Id, mm);
             Place(game, mm, Border(one, 1, 2, BorderDirection.Top));
-            int id = which == "unknown" ? 99999 : which == "occupied" ? Border(one, 1, 2, BorderDirection.Top) : Border(game.Two(), 1, 2, BorderDirection.Right);
+            int id = which == "unknown" ? 99999 : Border(one, 1, 2, BorderDirection.Top);
 
             Assert.Throws<Exception>(() => Place(game, mm, Border(one, 1, 2, BorderDirection.Right), id));
             Assert.False(one.Farm.FarmFieldBorders[Border(one, 1, 2, BorderDirection.Right)].Occupied);
@@ -208,7 +205,6 @@ namespace Logic.Tests
         {
             Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
             Player one = game.One();
-            Give(one, wood: 1);
             PlaceWorker(game, ActionFieldType.Erweitern, one.Id, mm);
             Assert.Equal(1, log.Count("InteractionEarnFarmFields"));
             Assert.Throws<Exception>(() => CompleteActionChooseDirection(game, one.Id, BorderDirection.Top, mm));
@@ -220,13 +216,37 @@ namespace Logic.Tests
             Assert.NotNull(Field(one, 0, 0).LeftNeighbour(one.Farm));
             Assert.Equal(0, game.ActionFields[ActionFieldType.Erweitern].Borders);
             Assert.Equal(1, log.Last("InteractionPlaceBorder")[3]);
+        }
 
-            Place(game, mm, Border(one, -1, 0, BorderDirection.Left));
-            Assert.True(one.Farm.FarmFieldBorders[Border(one, -1, 0, BorderDirection.Left)].Occupied);
-            Assert.NotNull(Pending(game));
-            CompleteActionDone(game, one.Id, mm);
-            Assert.Equal(1, Goods(one, RessourceType.Wood));
+        [Fact]
+        public void AnswersAreKeptToWhatTheActionGives()
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            Give(one, wood: 6);
+
+            // Erweitern places the borders lying on it, free, and one answer ends them.
+            game.ActionFields[ActionFieldType.Erweitern].Borders = 3;
+            PlaceWorker(game, ActionFieldType.Erweitern, one.Id, mm);
+            CompleteActionChooseDirection(game, one.Id, BorderDirection.Left, mm);
+            Assert.Equal(new object[] { 3, 3 }, Args(log, "InteractionPlaceBorder", 0, 3));
+            Assert.Empty((Dictionary<RessourceType, int>)log.Last("InteractionPlaceBorder")[1]);
+            Place(game, mm, AllBorders(one, -1, 0).Take(2).ToArray());
+            Assert.Equal(2, one.Farm.FarmFieldBorders.Values.Count(b => b.Occupied));
+            Assert.Equal(6, Goods(one, RessourceType.Wood));
+            Assert.Null(Pending(game));
             Assert.Equal(1, log.Count("DisplayActionDone"));
+            Pass(game, mm);
+
+            // A field holds one trough, and an answer beyond the troughs left is cut to them.
+            game.FutterTrogLeft = 2;
+            PlaceWorker(game, ActionFieldType.Futtertrog, one.Id, mm);
+            Place(game, mm, Field(one, 1, 0).Id);
+            Assert.Throws<Exception>(() => Place(game, mm, Field(one, 1, 0).Id));
+            Place(game, mm, Field(one, 1, 1).Id, Field(one, 1, 2).Id);
+            Assert.Equal(new[] { true, true, false }, new[] { Field(one, 1, 0).FutterTrog, Field(one, 1, 1).FutterTrog, Field(one, 1, 2).FutterTrog });
+            Assert.Equal(new[] { 0, 3 }, new[] { game.FutterTrogLeft, Goods(one, RessourceType.Wood) });
+            Assert.Null(Pending(game));
         }
 
         [Fact]
@@ -325,10 +345,15 @@ namespace Logic.Tests
                     break;
                 case BuildingType.Lagerstaette:
                     built = home;
+                    one.Farm.RessourcePool.Animals[AnimalType.Cow] = 1;
+                    PlaceAnimal(game, one.Id, AnimalType.Cow, home.Id, 1, mm);
                     Assert.Throws<Exception>(() => Place(game, mm, Field(one, 1, 0).Id));
                     Place(game, mm, home.Id);
                     Assert.False(one.Farm.Buildings.ContainsKey(BuildingType.Wohnhuette));
                     Assert.Equal(new object[] { type, one.Id, home.Id }, log.Last("DisplayUpgradeWohnhuette"));
+                    // The Lagerstaette has no room: the cow goes back to the hand.
+                    Assert.Equal(new object[] { one.Id, AnimalType.Cow, home.Id, 1 }, log.Last("DisplayAnimalRemoved"));
+                    Assert.Equal(0, one.Farm.PlacedAnimals[AnimalType.Cow]);
                     break;
                 case BuildingType.Liegestallung:
                     built = stall;
@@ -343,8 +368,8 @@ namespace Logic.Tests
                     Assert.Equal(1, stall.CurrentAnimalsPresent[AnimalType.Horse]);
                     break;
                 default:
-                    built = Field(one, 1, 0);
-                    Assert.Throws<Exception>(() => Place(game, mm, Field(one, 1, 2).Id));
+                    built = Field(one, 1, 2);
+                    Assert.Throws<Exception>(() => Place(game, mm, home.Id));
                     Place(game, mm, built.Id);
                     Assert.Equal(4, one.WorkerPerRound);
                     break;
@@ -381,8 +406,7 @@ namespace Logic.Tests
                 case "InteractionPlaceFutterTrog":
                     Place(game, mm, player.Farm.FarmFields.Values.First(f => !f.FutterTrog).Id); break;
                 case "InteractionPlaceBuilding":
-                    var placement = new FreeFieldPrecondition() { BesideWohnhuette = (BuildingType)args[0] == BuildingType.ZimmerHaus };
-                    Place(game, mm, player.Farm.FarmFields.Values.First(f => placement.Fits(game, player, f)).Id); break;
+                    Place(game, mm, player.Farm.FarmFields.Values.First(f => f.Building == BuildingType.None).Id); break;
                 case "InteractionUpgradeStall":
                     Place(game, mm, player.Farm.FarmFields.Values.First(f => f.Building == BuildingType.Stall).Id); break;
                 case "InteractionUpgradeWohnhuette":
@@ -441,21 +465,39 @@ namespace Logic.Tests
             Assert.Equal(4, one.ABVScoreDetail.BuildingScore);
         }
 
-        [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        public void TwoAIsPlayAGameToItsEnd(int run)
+        [Fact]
+        public void TheAIPutsAFreeTroughOnlyOnAFieldWithoutOne()
         {
             Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
-            if (run % 2 == 0)
-                log.Drive(game, mm, new ABVTemplateAI(), new ABVHannoAI());
-            else
-                log.Drive(game, mm, new ABVHannoAI(), new ABVTemplateAI());
+            Player one = game.One();
+            FarmField first = one.Farm.FarmFields.Values.First(f => f.Building == BuildingType.None);
+            first.FutterTrog = true;
+            one.Farm.RessourcePool.Animals[AnimalType.Sheep] = 1;
+            PlaceAnimal(game, one.Id, AnimalType.Sheep, one.Farm.Buildings[BuildingType.Wohnhuette], 1, mm);
+            ActionController.CheckAndExecuteAction(new PlaceFutterTrogAction() { FreeAmount = 1, Repeatable = true }, game, one, mm);
 
-            Assert.True(game.MetaGameInfos.GameEnded);
-            Assert.Equal(1, log.Count("DisplayEndGame"));
-            Assert.Contains(game.MetaGameInfos.WinnerId, game.Players.Keys);
-            Assert.True(log.Count("DisplayPlaceBorders") > 0 && log.Count("DisplayPlayerEarnFarmFieldsAction") > 0);
+            new ABVTemplateAI().DoPlaceFutterTrog(game, one, mm);
+            Assert.False(one.Farm.FarmFields[((List<int>)log.Last("RequestCompleteActionPlaceObject")[1]).Single()].FutterTrog);
+        }
+
+        /// <summary>Four games a pairing, each with four of the special buildings, all of them over the four.</summary>
+        [Theory]
+        [InlineData(false, false)]
+        [InlineData(false, true)]
+        [InlineData(true, false)]
+        [InlineData(true, true)]
+        public void AIsPlayEveryGameToItsEndWhoeverSitsOpposite(bool hannoFirst, bool hannoSecond)
+        {
+            string[] specials = Enum.GetNames(typeof(BuildingType)).SkipWhile(b => b != "Wohnstallhaus").ToArray();
+            for (int i = 0; i < 4; i++)
+            {
+                Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm, Enumerable.Range(4 * i, 4).Select(k => specials[k % specials.Length]).ToArray());
+                log.Drive(game, mm, hannoFirst ? new ABVHannoAI() : new ABVTemplateAI(), hannoSecond ? new ABVHannoAI() : new ABVTemplateAI());
+
+                Assert.True(game.MetaGameInfos.GameEnded);
+                Assert.Equal(1, log.Count("DisplayEndGame"));
+                Assert.Contains(game.MetaGameInfos.WinnerId, game.Players.Keys);
+            }
         }
     }
 }

@@ -171,7 +171,7 @@ namespace Logic.Tests
             one.Farm.RessourcePool.Animals[AnimalType.Pig] = 2;
 
             Assert.Throws<Exception>(() => GameLogicController.PlaceAnimal(game, one.Id, AnimalType.Pig, open.Id, 1, mm));
-            Assert.Throws<Exception>(() => GameLogicController.PlaceAnimal(game, one.Id, AnimalType.Pig, home, 3, mm));
+            Assert.Throws<Exception>(() => GameLogicController.PlaceAnimal(game, one.Id, AnimalType.Pig, home, 2, mm));
             GameLogicController.PlaceAnimal(game, one.Id, AnimalType.Pig, home, 1, mm);
             Assert.Equal(1, farm.FarmFields[home].AnimalCapacities[AnimalType.Pig]);
             Assert.Throws<Exception>(() => GameLogicController.PlaceAnimal(game, one.Id, AnimalType.Pig, home, 1, mm));

@@ -667,7 +667,7 @@ namespace garvoVo.Logic.ABV.AI
                     maxSpaceWithoutTrog = space;
                     bestFutterTrogId = field.Id;
                 }
-                else if (bestFutterTrogId == -1 && field.Building == BuildingType.None)
+                else if (bestFutterTrogId == -1 && field.Building == BuildingType.None && !field.FutterTrog)
                 {
                     bestFutterTrogId = field.Id;
                 }

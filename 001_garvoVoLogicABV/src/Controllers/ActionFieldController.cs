@@ -48,7 +48,7 @@ namespace garvoVo.Logic.ABV.Controllers
                 case ActionFieldType.Erweitern:
                     EarnFarmFieldsAction expansion = new EarnFarmFieldsAction();
                     expansion.Preconditions.Add(new EarnFarmFieldsLeftPrecondition());
-                    return new List<IAction>() { expansion, new PlaceBorderAction() { BordersFromActionField = true, PayDictionary = { { RessourceType.Wood, 1 } }, Repeatable = true } };
+                    return new List<IAction>() { expansion, new PlaceBorderAction() { BordersFromActionField = true, Repeatable = true } };
                 case ActionFieldType.Zaeune:
                     PlaceBorderAction fences = new PlaceBorderAction() { PayDictionary = { { RessourceType.Wood, 1 } }, Repeatable = true };
                     fences.Preconditions.Add(new FreeBorderSpacePrecondition());

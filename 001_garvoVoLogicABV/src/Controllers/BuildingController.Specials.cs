@@ -11,8 +11,8 @@ namespace garvoVo.Logic.ABV.Controllers
         private static readonly List<AnimalType> AllAnimals = new List<AnimalType>() { AnimalType.Sheep, AnimalType.Pig, AnimalType.Cow, AnimalType.Horse };
 
         /// <summary>
-        /// The selectable special buildings, figures of rules-facts §8. A free trough or border
-        /// is Repeatable so that Done may leave it unused.
+        /// The selectable special buildings: cost, score and room for animals of each. A free
+        /// trough or border is Repeatable so that Done may leave it unused.
         /// </summary>
         private static Building CreateSpecialBuilding(BuildingType type)
         {
@@ -78,10 +78,10 @@ namespace garvoVo.Logic.ABV.Controllers
                     return building;
                 case BuildingType.Tischlerei:
                     building = Create(type, 0, 0, Cost(stone: 1, reed: 1));
-                    PlaceFutterTrogAction paidTrough = new PlaceFutterTrogAction() { FreeAmount = 0, PayDictionary = { { RessourceType.Wood, 2 } } };
-                    paidTrough.Preconditions.Add(new HasRessourcesPrecondition() { Ressources = paidTrough.PayDictionary });
-                    paidTrough.Preconditions.Add(new FreeFutterTrogFieldPrecondition());
-                    building.BeforeReproduction2Actions.Add(new OptionalAction() { LocaCode = "OptionalTischlerei", Actions = { paidTrough } });
+                    PayRessourceAction troughCost = new PayRessourceAction() { PayDictionary = { { RessourceType.Wood, 2 } } };
+                    troughCost.Preconditions.Add(new HasRessourcesPrecondition() { Ressources = troughCost.PayDictionary });
+                    troughCost.Preconditions.Add(new FreeFutterTrogFieldPrecondition());
+                    building.BeforeReproduction2Actions.Add(new OptionalAction() { LocaCode = "OptionalTischlerei", Actions = { troughCost, new PlaceFutterTrogAction() { FreeAmount = 1 } } });
                     return building;
                 case BuildingType.Hofbrunnen:
                     building = Create(type, 0, 0, Cost(wood: 1, stone: 2));

@@ -59,7 +59,6 @@ namespace garvoVo.Logic.ABV.Controllers
                     return building;
                 case BuildingType.ZimmerHaus:
                     building = Create(type, 5, 2, Cost(wood: 3, stone: 2, reed: 1));
-                    building.BuildAction.Preconditions.Add(new FreeFieldPrecondition() { BesideWohnhuette = true });
                     building.OnBuildActions.Add(new AddWorkerAction());
                     return building;
                 default:
@@ -80,7 +79,7 @@ namespace garvoVo.Logic.ABV.Controllers
                 return player.Farm.Buildings.ContainsKey(BuildingType.Wohnhuette);
             if (building.OnStall)
                 return new HasStallPrecondition().Evaluate(game, player);
-            return new FreeFieldPrecondition() { BesideWohnhuette = type == BuildingType.ZimmerHaus }.Evaluate(game, player);
+            return new FreeFieldPrecondition().Evaluate(game, player);
         }
 
         /// <summary>A building that holds the given number of animals of any kind.</summary>

@@ -67,17 +67,6 @@ namespace garvoVo.Logic.ABV.Controllers
             field.FarmFieldBorders[side] = border.Id;
         }
 
-        /// <summary>The field of the Wohnhuette, or of the building that replaced it.</summary>
-        public static FarmField HomeField(Game game, Farm farm)
-        {
-            foreach (var building in farm.Buildings)
-            {
-                if (building.Key == BuildingType.Wohnhuette || game.AllBuildings[building.Key].ReplacesWohnhuette)
-                    return farm.FarmFields[building.Value];
-            }
-            return null;
-        }
-
         /// <summary>
         /// Finds the pastures anew (fields without a building that borders close off from the
         /// farm's edge) and sets every field's capacity.
@@ -164,6 +153,20 @@ namespace garvoVo.Logic.ABV.Controllers
             foreach (var capacity in game.AllBuildings[field.Building].AnimalCapacities)
                 field.AnimalCapacities[capacity.Key] = field.FutterTrog ? capacity.Value * 2 : capacity.Value;
             KeepPresentAnimal(field);
+        }
+
+        /// <summary>Animals beyond the room of their field go back to the player's hand.</summary>
+        public static void ReturnExcessAnimals(Game game, Player player, IABVMessageManager messageManager)
+        {
+            foreach (FarmField field in player.Farm.FarmFields.Values)
+            {
+                foreach (var present in field.CurrentAnimalsPresent.ToList())
+                {
+                    int excess = present.Value - (field.AnimalCapacities.TryGetValue(present.Key, out int capacity) ? capacity : 0);
+                    if (excess > 0)
+                        GameLogicController.RemoveAnimal(game, player.Id, present.Key, field.Id, excess, messageManager);
+                }
+            }
         }
 
         /// <summary>A field that holds animals keeps its room for their kind only.</summary>

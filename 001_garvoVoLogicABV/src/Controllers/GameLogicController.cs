@@ -1217,10 +1217,10 @@ namespace garvoVo.Logic.ABV.Controllers
                 throw new Exception("Animaltype " + animalType + " is not present in the farmfield capacities");
 
             // A field can hold a concrete animal count or an Any slot. For a concrete type,
-            // present plus amount must stay within capacity. For Any, the stored value is compared
-            // as remaining room.
+            // present plus amount must stay within capacity. For Any, the field is empty and its
+            // Any capacity is the room.
             if ((field.CurrentAnimalsPresent.ContainsKey(animalType) && field.CurrentAnimalsPresent[animalType] + amount > field.AnimalCapacities[animalType]) ||
-                (field.CurrentAnimalsPresent.ContainsKey(AnimalType.Any) && field.CurrentAnimalsPresent[AnimalType.Any] < amount))
+                (field.AnimalCapacities.ContainsKey(AnimalType.Any) && field.AnimalCapacities[AnimalType.Any] < amount))
                 throw new Exception("No more place on this field to place " + amount + " animals");
 
             //If the animal is the first placed on a pasture then set all fields to that animal capacity

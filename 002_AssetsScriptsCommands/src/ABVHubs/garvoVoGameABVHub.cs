@@ -10,21 +10,21 @@ namespace Assets.Scripts.ABVHubs
     {
         public HubConnection Connection { get; set; }
 
-        Promise<object, Exception> Send(string method, object signal) => Connection.Invoke(method, signal);
+        Promise<object, Exception> Send(string method, object signal) { return Connection.Invoke(method, signal); }
 
-        public Promise<object, Exception> RequestPlaceWorker(RequestPlaceWorkerSignal s) => Send(nameof(RequestPlaceWorker), s);
-        public Promise<object, Exception> RequestEndAction(RequestEndActionSignal s) => Send(nameof(RequestEndAction), s);
-        public Promise<object, Exception> RequestEndTurn(RequestEndTurnSignal s) => Send(nameof(RequestEndTurn), s);
-        public Promise<object, Exception> RequestPlaceAnimal(RequestPlaceAnimalSignal s) => Send(nameof(RequestPlaceAnimal), s);
-        public Promise<object, Exception> RequestRemoveAnimal(RequestRemoveAnimalSignal s) => Send(nameof(RequestRemoveAnimal), s);
-        public Promise<object, Exception> RequestAdditionalAction(RequestAdditionalActionSignal s) => Send(nameof(RequestAdditionalAction), s);
-        public Promise<object, Exception> RequestCompleteActionChooseAnimal(RequestCompleteActionChooseAnimalSignal s) => Send(nameof(RequestCompleteActionChooseAnimal), s);
-        public Promise<object, Exception> RequestCompleteActionChooseBuilding(RequestCompleteActionChooseBuildingSignal s) => Send(nameof(RequestCompleteActionChooseBuilding), s);
-        public Promise<object, Exception> RequestCompleteActionChooseRessource(RequestCompleteActionChooseRessourceSignal s) => Send(nameof(RequestCompleteActionChooseRessource), s);
-        public Promise<object, Exception> RequestCompleteActionDirection(RequestCompleteActionDirectionSignal s) => Send(nameof(RequestCompleteActionDirection), s);
-        public Promise<object, Exception> RequestCompleteActionDone(RequestCompleteActionDoneSignal s) => Send(nameof(RequestCompleteActionDone), s);
-        public Promise<object, Exception> RequestCompleteActionOptional(RequestCompleteActionOptionalSignal s) => Send(nameof(RequestCompleteActionOptional), s);
-        public Promise<object, Exception> RequestCompleteActionPlaceObject(RequestCompleteActionPlaceObjectSignal s) => Send(nameof(RequestCompleteActionPlaceObject), s);
-        public Promise<object, Exception> RequestCompleteMoveStallTrough(RequestCompleteMoveStallTroughSignal s) => Send(nameof(RequestCompleteMoveStallTrough), s);
+        public Promise<object, Exception> RequestPlaceWorker(RequestPlaceWorkerSignal s) { return Send(nameof(RequestPlaceWorker), s); }
+        public Promise<object, Exception> RequestEndAction(RequestEndActionSignal s) { return Send(nameof(RequestEndAction), s); }
+        public Promise<object, Exception> RequestEndTurn(RequestEndTurnSignal s) { return Send(nameof(RequestEndTurn), s); }
+        public Promise<object, Exception> RequestPlaceAnimal(RequestPlaceAnimalSignal s) { return Send(nameof(RequestPlaceAnimal), s); }
+        public Promise<object, Exception> RequestRemoveAnimal(RequestRemoveAnimalSignal s) { return Send(nameof(RequestRemoveAnimal), s); }
+        public Promise<object, Exception> RequestAdditionalAction(RequestAdditionalActionSignal s) { return Send(nameof(RequestAdditionalAction), s); }
+        public Promise<object, Exception> RequestCompleteActionChooseAnimal(RequestCompleteActionChooseAnimalSignal s) { return Send(nameof(RequestCompleteActionChooseAnimal), s); }
+        public Promise<object, Exception> RequestCompleteActionChooseBuilding(RequestCompleteActionChooseBuildingSignal s) { return Send(nameof(RequestCompleteActionChooseBuilding), s); }
+        public Promise<object, Exception> RequestCompleteActionChooseRessource(RequestCompleteActionChooseRessourceSignal s) { return Send(nameof(RequestCompleteActionChooseRessource), s); }
+        public Promise<object, Exception> RequestCompleteActionDirection(RequestCompleteActionDirectionSignal s) { return Send(nameof(RequestCompleteActionDirection), s); }
+        public Promise<object, Exception> RequestCompleteActionDone(RequestCompleteActionDoneSignal s) { return Send(nameof(RequestCompleteActionDone), s); }
+        public Promise<object, Exception> RequestCompleteActionOptional(RequestCompleteActionOptionalSignal s) { return Send(nameof(RequestCompleteActionOptional), s); }
+        public Promise<object, Exception> RequestCompleteActionPlaceObject(RequestCompleteActionPlaceObjectSignal s) { return Send(nameof(RequestCompleteActionPlaceObject), s); }
+        public Promise<object, Exception> RequestCompleteMoveStallTrough(RequestCompleteMoveStallTroughSignal s) { return Send(nameof(RequestCompleteMoveStallTrough), s); }
     }
 }

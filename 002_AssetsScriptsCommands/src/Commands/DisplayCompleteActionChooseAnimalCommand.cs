@@ -2,7 +2,6 @@ using System;
 using Promises;
 using garvoVo.Logic.ABV.Model;
 using garvoVo.Logic.ABV.Controllers;
-using Assets.Scripts.GameScreen;
 
 namespace Assets.Scripts.Commands
 {

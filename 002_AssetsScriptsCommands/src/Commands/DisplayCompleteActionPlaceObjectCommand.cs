@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Promises;
 using garvoVo.Logic.ABV.Model;
 using garvoVo.Logic.ABV.Controllers;
-using Assets.Scripts.GameScreen;
 
 namespace Assets.Scripts.Commands
 {

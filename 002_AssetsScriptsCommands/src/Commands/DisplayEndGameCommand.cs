@@ -8,13 +8,10 @@ using UnityEngine;
 namespace Assets.Scripts.Commands
 {
     /// <summary>
-    /// Shows the final scores of both players, their details and the winner. The last end game
-    /// shown stays readable in Last.
+    /// Shows the final scores of both players, their details and the winner.
     /// </summary>
     public class DisplayEndGameCommand : ICommand
     {
-        public static DisplayEndGameCommand Last { get; private set; }
-
         public ABVScoreDetail Player1ScoreDetail { get; private set; }
         public ABVScoreDetail Player2ScoreDetail { get; private set; }
         public float TotalPlayer1Score { get; private set; }
@@ -45,7 +42,6 @@ namespace Assets.Scripts.Commands
                 LogScore(game.Players[game.PlayerTwoID].Name, Player2ScoreDetail, TotalPlayer2Score);
                 var winner = game.Players.ContainsKey(WinnerId) ? game.Players[WinnerId].Name : WinnerId.ToString();
                 Debug.Log("Winner: " + winner + (Surrender ? " (surrender)" : RegularWin ? "" : " (time ran out)"));
-                Last = this;
                 MainGameScreenManager._.UpdateHUDInfos(true);
                 def.Resolve();
             }

@@ -11,7 +11,9 @@ namespace Assets.Scripts.GameScreen
         public GameObject AdditionalBackgrounds { get; } = new GameObject("Menu backgrounds");
 
         public override void ShowGameScreen(GameData<Game, Player, Statistics> gameData)
-            => MainGameScreenManager._.ShowGame(gameData.Data);
+        {
+            MainGameScreenManager._.ShowGame(gameData.Data);
+        }
     }
 
     /// <summary>The village panel: the goods waiting on the action fields.</summary>
@@ -22,7 +24,7 @@ namespace Assets.Scripts.GameScreen
         public void UpdateInfo(Game game)
         {
             var waiting = game.ActionFields.Values.Select(f => (f.Type, Goods: f.RessourcePool.Ressources.Values.Sum() + f.RessourcePool.Animals.Values.Sum()))
-                .Where(f => f.Goods > 0).Select(f => $"{f.Type} {f.Goods}");
+                .Where(f => f.Goods > 0).Select(f => f.Type + " " + f.Goods);
             var text = "Village goods waiting: " + string.Join(", ", waiting);
             if (text == Shown) return;
             Shown = text;
@@ -34,7 +36,7 @@ namespace Assets.Scripts.GameScreen
     {
         public void StartTransition(string name, Action onDone, bool instant)
         {
-            Debug.Log($"Bank: {name}");
+            Debug.Log("Bank: " + name);
             onDone();
         }
     }
@@ -45,14 +47,17 @@ namespace Assets.Scripts.GameScreen
 
         public void MoveFromBank(GameObject vignette, int amount, Transform target, int index, int count, Action onDone)
         {
-            Debug.Log($"Bank gives {amount} {vignette.name} ({index + 1}/{count})");
+            Debug.Log("Bank gives " + amount + " " + vignette.name + " (" + (index + 1) + "/" + count + ")");
             onDone();
         }
     }
 
     public class PrefabHolder : zfMonoBehaviourSingleton<PrefabHolder>
     {
-        public GameObject GetRessourceVignette(RessourceType type) => new GameObject(type.ToString());
+        public GameObject GetRessourceVignette(RessourceType type)
+        {
+            return new GameObject(type.ToString());
+        }
     }
 
     public class ParameterHolder : zfMonoBehaviourSingleton<ParameterHolder>
@@ -67,7 +72,7 @@ namespace Assets.Scripts.GameScreen
         public void Init(Player player, List<RessourceType> offered)
         {
             Offered = offered;
-            Debug.Log($"Screen asks {player.Name}: ChooseRessource ({string.Join(", ", offered)})");
+            Debug.Log("Screen asks " + player.Name + ": ChooseRessource (" + string.Join(", ", offered) + ")");
         }
     }
 }

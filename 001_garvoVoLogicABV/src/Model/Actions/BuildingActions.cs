@@ -8,7 +8,8 @@ namespace garvoVo.Logic.ABV.Model.Actions
     /// <summary>
     /// Asks the player whether to run its actions; a yes runs them before what else is enqueued.
     /// When the first of them can't run it passes without asking. As one of the player's
-    /// AdditionalActions it runs at once, the player's request being the yes.
+    /// AdditionalActions it runs at once, the player's request being the yes, and an action that
+    /// waited for the player's answer waits again after it.
     /// </summary>
     public class OptionalAction : ActionBase
     {
@@ -16,11 +17,22 @@ namespace garvoVo.Logic.ABV.Model.Actions
         public string LocaCode { get; set; }
         /// <summary>What runs when the player answers yes.</summary>
         public List<IAction> Actions { get; set; } = new List<IAction>();
+        /// <summary>The action that waited when an additional action ran; it waits again here.</summary>
+        public IAction WaitingAction { get; set; }
 
         public override void Execute(Game game, Player player, IABVMessageManager messageManager)
         {
+            ActiveRoundDescription description = game.PlayerRoundDescriptions[player.Id];
+            if (WaitingAction != null)
+            {
+                description.ActionToComplete = WaitingAction;
+                WaitingAction.Execute(game, player, messageManager);
+                return;
+            }
             if (player.AdditionalActions.Contains(this))
             {
+                if (description.ActionToComplete != null)
+                    description.EnqueuedActions.Insert(0, new OptionalAction() { WaitingAction = description.ActionToComplete });
                 RunActions(game, player, messageManager);
                 return;
             }
@@ -91,18 +103,24 @@ namespace garvoVo.Logic.ABV.Model.Actions
     {
         public override ActionType ActionType { get { return ActionType.PayChosenAnimal; } }
         public int Kinds { get; set; } = 2;
-        private List<AnimalType> paid;
+        /// <summary>The kinds paid so far in this use.</summary>
+        public List<AnimalType> Paid { get; set; } = new List<AnimalType>();
 
         public override void Execute(Game game, Player player, IABVMessageManager messageManager)
         {
-            PayChosenAnimalAction copy = (PayChosenAnimalAction)Copy();
-            copy.paid = new List<AnimalType>();
-            copy.Ask(game, player, messageManager);
+            PayChosenAnimalAction action = this;
+            // A waiting copy that runs again (reload) asks again; otherwise a copy keeps this use's kinds.
+            if (game.PlayerRoundDescriptions[player.Id].ActionToComplete != this)
+            {
+                action = (PayChosenAnimalAction)Copy();
+                action.Paid = new List<AnimalType>();
+            }
+            action.Ask(game, player, messageManager);
         }
 
         private List<AnimalType> Offered(Player player)
         {
-            return player.Farm.RessourcePool.Animals.Where(a => a.Value > 0 && !paid.Contains(a.Key)).Select(a => a.Key).ToList();
+            return player.Farm.RessourcePool.Animals.Where(a => a.Value > 0 && !Paid.Contains(a.Key)).Select(a => a.Key).ToList();
         }
 
         private void Ask(Game game, Player player, IABVMessageManager messageManager)
@@ -128,9 +146,9 @@ namespace garvoVo.Logic.ABV.Model.Actions
                 }
             }
             player.Farm.RessourcePool.Animals[animal]--;
-            paid.Add(animal);
+            Paid.Add(animal);
             messageManager.DisplayPayAnimal(new Dictionary<AnimalType, int>() { { animal, 1 } }, player.Id, game.PlayerRoundDescriptions[player.Id].ActiveActionField);
-            if (paid.Count < Kinds)
+            if (Paid.Count < Kinds)
                 Ask(game, player, messageManager);
             else
                 Followup(game, player, messageManager);
@@ -309,16 +327,7 @@ namespace garvoVo.Logic.ABV.Model.Actions
             }
             messageManager.DisplayMoveStallOrThrough(player.Id, from.Id, to.Id, isTrough);
             FarmController.RecalculateFarm(game, player.Farm);
-
-            foreach (FarmField field in player.Farm.FarmFields.Values)
-            {
-                foreach (var present in field.CurrentAnimalsPresent.ToList())
-                {
-                    int excess = present.Value - (field.AnimalCapacities.TryGetValue(present.Key, out int capacity) ? capacity : 0);
-                    if (excess > 0)
-                        GameLogicController.RemoveAnimal(game, player.Id, present.Key, field.Id, excess, messageManager);
-                }
-            }
+            FarmController.ReturnExcessAnimals(game, player, messageManager);
             Followup(game, player, messageManager);
         }
     }

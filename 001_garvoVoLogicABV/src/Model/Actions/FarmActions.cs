@@ -10,6 +10,7 @@ namespace garvoVo.Logic.ABV.Model.Actions
     /// The player places borders (answer: border ids). The free ones first, each further one
     /// costs the PayDictionary. While the player can place another, a repeatable action asks
     /// again after each answer until he sends Done; another one only while free ones are left.
+    /// The borders of an action field (Erweitern) are only free ones, placed with one answer.
     /// </summary>
     public class PlaceBorderAction : ActionBase
     {
@@ -67,7 +68,7 @@ namespace garvoVo.Logic.ABV.Model.Actions
                 messageManager.DisplayPayRessource(PayDictionary.ToDictionary(p => p.Key, p => p.Value * paid), player.Id, description.ActiveActionField);
             }
 
-            if ((Repeatable || FreeAmount > 0) && Placeable(player) > 0)
+            if ((Repeatable || FreeAmount > 0) && !BordersFromActionField && Placeable(player) > 0)
                 Ask(game, player, messageManager);
             else
                 Followup(game, player, messageManager);
@@ -115,7 +116,7 @@ namespace garvoVo.Logic.ABV.Model.Actions
             if (ids.Any(id => !player.Farm.FarmFields.ContainsKey(id) || player.Farm.FarmFields[id].FutterTrog))
                 throw new Exception("Troughs on " + string.Join(", ", ids) + " can't be placed");
             if (Repeatable)
-                ids = ids.Take(FreeAmount + PlayerController.TimesAffordable(player, PayDictionary)).ToList();
+                ids = ids.Take(Math.Min(game.FutterTrogLeft, FreeAmount + PlayerController.TimesAffordable(player, PayDictionary))).ToList();
             if (ids.Count > game.FutterTrogLeft)
                 throw new Exception("Only " + game.FutterTrogLeft + " troughs are left");
             int paid = Math.Max(0, ids.Count - FreeAmount);
@@ -155,17 +156,17 @@ namespace garvoVo.Logic.ABV.Model.Actions
 
     /// <summary>
     /// The player puts a stall or a special building on a field without building (answer: one
-    /// field id); the ZimmerHaus goes beside the Wohnhuette.
+    /// field id).
     /// </summary>
     public class PlaceBuildingAction : ActionBase
     {
         public override ActionType ActionType { get { return ActionType.PlaceBuilding; } }
         public BuildingType BuildingType { get; set; }
 
-        /// <summary>A field without building; beside the Wohnhuette for the ZimmerHaus, in the row a building needs room in (Hofladen).</summary>
+        /// <summary>A field without building, in the row a building needs room in (Hofladen).</summary>
         private bool Fits(Game game, Player player, FarmField field)
         {
-            if (!new FreeFieldPrecondition() { BesideWohnhuette = BuildingType == BuildingType.ZimmerHaus }.Fits(game, player, field))
+            if (!new FreeFieldPrecondition().Fits(game, player, field))
                 return false;
             return game.AllBuildings[BuildingType].BuildAction.Preconditions.OfType<RowEmptySpacePrecondition>().All(r => r.Row == field.Y);
         }
@@ -415,6 +416,7 @@ namespace garvoVo.Logic.ABV.Model.Actions
             player.Farm.Buildings[BuildingType] = ids[0];
             FarmController.RecalculateFarm(game, player.Farm);
             messageManager.DisplayUpgradeWohnhuette(BuildingType, player.Id, ids[0]);
+            FarmController.ReturnExcessAnimals(game, player, messageManager);
             Followup(game, player, messageManager);
         }
     }

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using garvoVo.Logic.ABV.Controllers;
 
@@ -26,11 +25,10 @@ namespace garvoVo.Logic.ABV.Model.Preconditions
         }
     }
 
-    /// <summary>A field of the player has no building (with BesideWohnhuette: one beside the home field).</summary>
+    /// <summary>A field of the player has no building.</summary>
     public class FreeFieldPrecondition : IPrecondition
     {
         public PreconditionType PreconditionType { get { return PreconditionType.FreeField; } }
-        public bool BesideWohnhuette { get; set; }
 
         public bool Evaluate(Game game, Player player)
         {
@@ -39,12 +37,7 @@ namespace garvoVo.Logic.ABV.Model.Preconditions
 
         public bool Fits(Game game, Player player, FarmField field)
         {
-            if (field.Building != BuildingType.None)
-                return false;
-            if (!BesideWohnhuette)
-                return true;
-            FarmField home = FarmController.HomeField(game, player.Farm);
-            return home != null && Math.Abs(home.X - field.X) + Math.Abs(home.Y - field.Y) == 1;
+            return field.Building == BuildingType.None;
         }
     }
 
