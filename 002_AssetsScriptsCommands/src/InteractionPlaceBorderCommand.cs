@@ -42,12 +42,13 @@ namespace Assets.Scripts.Commands
                     ai.AI.DoPlaceBorders(game.Data, game.Data.Players[playerId], MessageManager._);
                     def.Resolve();
                 }
-
-                // Not in an else branch, so this interface call runs after the AI branch as well.
-                MainGameScreenManager._.InteractionPlaceBorder(payDictionary, playerId, borderstoplace, freeborders).Done(() =>
+                else
                 {
-                    def.Resolve();
-                });
+                    MainGameScreenManager._.InteractionPlaceBorder(payDictionary, playerId, borderstoplace, freeborders).Done(() =>
+                    {
+                        def.Resolve();
+                    });
+                }
             }
             catch (Exception e)
             {

@@ -42,13 +42,13 @@ namespace Assets.Scripts.Commands
                     ai.AI.DoPlaceFutterTrog(GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data, GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data.Players[playerId], MessageManager._);
                     def.Resolve();
                 }
-
-                // Not in an else branch, so this interface call also runs after the AI has placed
-                // troughs.
-                MainGameScreenManager._.InteractionPlaceFuttertrog(playerId, payDictionary, futtertrogtoplace, freeAmount).Done(() =>
+                else
                 {
-                    def.Resolve();
-                });
+                    MainGameScreenManager._.InteractionPlaceFuttertrog(playerId, payDictionary, futtertrogtoplace, freeAmount).Done(() =>
+                    {
+                        def.Resolve();
+                    });
+                }
             }
             catch (Exception e)
             {

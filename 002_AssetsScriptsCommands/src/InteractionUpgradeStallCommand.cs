@@ -56,12 +56,14 @@ namespace Assets.Scripts.Commands
                     AIHolder.Instance.SelectedAI(ai).AI.DoUpgradeStall(MainGameHolder.Instance.GetCurrentGameData().Data, MainGameHolder.Instance.GetCurrentGameData().Data.Players[playerId], MessageManager.Instance);
                     promise.Resolve();
                 }
-
-                // The returned promise resolves once the screen interaction reports Done.
-                MainGameScreenManager.Instance.InteractionUpgradeStall(payDictionary,playerId,buildingType,buildingamount).Done(
-                    () => {
-                        promise.Resolve();
-                });
+                else
+                {
+                    // The returned promise resolves once the screen interaction reports Done.
+                    MainGameScreenManager.Instance.InteractionUpgradeStall(payDictionary,playerId,buildingType,buildingamount).Done(
+                        () => {
+                            promise.Resolve();
+                    });
+                }
             }
             catch(Exception e)
             {

@@ -41,8 +41,7 @@ namespace Assets.Scripts.Commands
                         .Fail(
                             (s) =>
                                 {
-                                    // A failed request rejects without an exception.
-                                    promise.Reject();
+                                    promise.Reject(s);
                                 });
                 }
                 else

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Assets.Scripts.AIBehaveRuntime;
 using Assets.Scripts.GameScreen;
 using garvoVo.Logic.ABV.Model;
@@ -44,9 +45,16 @@ namespace Client.Tests
         public void TwoAIsPlayALocalGameToTheEndScreen()
         {
             Reset();
-            var game = StartLocalGame(new[] { P1, P2 }, new Guid[0]);
+            var shown = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(shown);
+            Game game;
+            try { game = StartLocalGame(new[] { P1, P2 }, new Guid[0]); }
+            finally { Console.SetOut(console); }
             AssertEnded();
             Assert.Equal(game.FinalRoundIndex, game.CurrentRound);
+            Assert.Contains("places a worker", shown.ToString());
+            Assert.DoesNotMatch("Screen asks .*: (PlaceBorder|PlaceFutterTrog|UpgradeStall)", shown.ToString());
         }
 
         [Fact]

@@ -145,6 +145,9 @@ namespace Logic.Tests
             one.Farm.RessourcePool.Animals[AnimalType.Sheep] = 1;
             Assert.Throws<Exception>(() => GameLogicController.PlaceAnimal(game, one.Id, AnimalType.Sheep, neighbour.Id, 1, mm));
             one.Farm.RessourcePool.Animals[AnimalType.Sheep] = 0;
+            one.Farm.RessourcePool.Animals[AnimalType.Horse] = 3;
+            Assert.Throws<Exception>(() => GameLogicController.PlaceAnimal(game, one.Id, AnimalType.Horse, neighbour.Id, 3, mm));
+            one.Farm.RessourcePool.Animals[AnimalType.Horse] = 0;
             Give(game, one, AnimalType.Horse, 1, neighbour, mm);
 
             WorkPhase(game, mm);

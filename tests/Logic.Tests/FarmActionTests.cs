@@ -480,6 +480,64 @@ namespace Logic.Tests
             Assert.False(one.Farm.FarmFields[((List<int>)log.Last("RequestCompleteActionPlaceObject")[1]).Single()].FutterTrog);
         }
 
+        [Fact]
+        public void TheAIPlacesTheWaitingKindBeforeTheAnimalItMovedAside()
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            FarmField stall = BuildStall(game, mm, one, 1, 2);
+            Field(one, 1, 1).FutterTrog = true;
+            FarmController.RecalculateFarm(game, one.Farm);
+            one.Farm.RessourcePool.Animals[AnimalType.Horse] = 2;
+            one.Farm.RessourcePool.Animals[AnimalType.Cow] = 2;
+            PlaceAnimal(game, one.Id, AnimalType.Horse, stall.Id, 1, mm);
+            PlaceAnimal(game, one.Id, AnimalType.Horse, one.Farm.Buildings[BuildingType.Wohnhuette], 1, mm);
+            PlaceAnimal(game, one.Id, AnimalType.Cow, Field(one, 1, 1).Id, 1, mm);
+            var ai = new ABVTemplateAI();
+
+            ai.DoActionDone(game, one, mm);
+            Assert.Equal(new object[] { one.Id, AnimalType.Horse, stall.Id, 1 }, log.Last("RequestRemoveAnimal"));
+            RemoveAnimal(game, one.Id, AnimalType.Horse, stall.Id, 1, mm);
+            ai.DoActionDone(game, one, mm);
+            Assert.Equal(new object[] { one.Id, AnimalType.Cow, 1, stall.Id }, log.Last("RequestPlaceAnimal"));
+        }
+
+        [Fact]
+        public void TheAIsAskForFreeFieldsAndTheBuildingTheyCameFor()
+        {
+            Game game = TestGames.Started(out MessageLog log, out IABVMessageManager mm);
+            Player one = game.One();
+            one.ActionsLeft = 1;
+            Give(one, stone: 3, reed: 1);
+            game.ActionFields[ActionFieldType.Mauern].OccupiedBy = game.PlayerTwoID;
+            game.ActionFields[ActionFieldType.Stallbau].OccupiedBy = game.PlayerTwoID;
+            new ABVHannoAI().DoPlaceWorker(game, one, mm);
+            Assert.Equal(ActionFieldType.Holz3, log.Last("RequestPlaceWorker")[1]);
+
+            game.CurrentRound = 2;
+            FarmField home = one.Farm.FarmFields[one.Farm.Buildings[BuildingType.Wohnhuette]];
+            home.TopNeighbour(one.Farm).TopNeighbour(one.Farm).Building = BuildingType.Stall;
+            game.ActionFields[ActionFieldType.Erweitern].OccupiedBy = game.PlayerTwoID;
+            new ABVHannoAI().DoPlaceWorker(game, one, mm);
+            Assert.NotEqual(ActionFieldType.Erweitern, log.Last("RequestPlaceWorker")[1]);
+
+            game = TestGames.Started(out log, out mm);
+            one = game.One();
+            one.ActionsLeft = 1;
+            one.Farm.RessourcePool.Ressources.Keys.ToList().ForEach(r => one.Farm.RessourcePool.Ressources[r] = 0);
+            one.Farm.RessourcePool.Animals[AnimalType.Sheep] = 1;
+            PlaceAnimal(game, one.Id, AnimalType.Sheep, one.Farm.Buildings[BuildingType.Wohnhuette], 1, mm);
+            one.Farm.PlacedAnimals[AnimalType.Cow] = 2;
+            var ai = new ABVTemplateAI();
+            ai.DoPlaceWorker(game, one, mm);
+            Assert.Equal(ActionFieldType.Futtertrog, log.Last("RequestPlaceWorker")[1]);
+            Give(one, wood: 2, reed: 1);
+            ai.DoPlaceWorker(game, one, mm);
+            Assert.Equal(ActionFieldType.Sondergebaeude1, log.Last("RequestPlaceWorker")[1]);
+            ai.DoChooseSpecialBuilding(game, one, mm);
+            Assert.Equal(BuildingType.Lagerstaette, log.Last("RequestCompleteActionChooseBuilding")[1]);
+        }
+
         /// <summary>Four games a pairing, each with four of the special buildings, all of them over the four.</summary>
         [Theory]
         [InlineData(false, false)]

@@ -153,14 +153,14 @@ namespace garvoVo.Logic.ABV.AI
                 {
                     if (player.Farm.RessourcePool.Ressources[RessourceType.Reed] > 0)
                     {
-                        // With reed and no free Mauern, Stallbau is tried when stone is at least 3
-                        // before wood or expansion.
+                        // With reed and no free Mauern, a free Stallbau is tried when stone is at
+                        // least 3 before wood or expansion.
                         if (game.ActionFields[ActionFieldType.Mauern].OccupiedBy == Guid.Empty)
                         {
                             messageManager.RequestPlaceWorker(player.Id, ActionFieldType.Mauern);
 
                         }
-                        else if (player.Farm.RessourcePool.Ressources[RessourceType.Stone] > 2)
+                        else if (player.Farm.RessourcePool.Ressources[RessourceType.Stone] > 2 && game.ActionFields[ActionFieldType.Stallbau].OccupiedBy == Guid.Empty)
                         {
                             messageManager.RequestPlaceWorker(player.Id, ActionFieldType.Stallbau);
 
@@ -310,9 +310,8 @@ namespace garvoVo.Logic.ABV.AI
                 // that the goals decide.
                 if (stallplaced)
                 {
-                    if (!erweiterungdone)
+                    if (!erweiterungdone && game.ActionFields[ActionFieldType.Erweitern].OccupiedBy == Guid.Empty)
                     {
-                        // Requested without checking whether Erweitern is free.
                         messageManager.RequestPlaceWorker(player.Id, ActionFieldType.Erweitern);
                         return;
                     }

@@ -734,7 +734,7 @@ namespace garvoVo.Logic.ABV.AI
             }
             // Only just-removed kinds remain. Optimising again with the single-animal rule turned
             // off stops the loop of removing and placing the same animal.
-            if (animalsToPlace.Count == justremoved.Count)
+            if (animalsToPlace.TrueForAll(justremoved.Contains))
             {
                 optimizeloopfailsafe = true;
                 if (OptimizeAnimals(game, player, messageManager))
@@ -914,6 +914,7 @@ namespace garvoVo.Logic.ABV.AI
             {
                 InitializeGoals(currentgoals);
             }
+            needfreespace = 0;
             // With no goals left, a building is bought whenever Lagerstaette can be afforded.
             if (currentgoals.Count == 0 && game.AvailableBuildings.Contains(BuildingType.Lagerstaette) && CanBuySpecial(game, player, BuildingType.Lagerstaette))
             {

@@ -38,7 +38,7 @@ namespace Assets.Scripts.Commands
                         .Fail(
                             (s) =>
                                 {
-                                    promise.Reject();
+                                    promise.Reject(s);
                                 });
                 }
                 else

@@ -41,7 +41,7 @@ namespace Assets.Scripts.Commands
                         .Fail(
                             (s) =>
                                 {
-                                    promise.Reject();
+                                    promise.Reject(s);
                                 });
                 }
                 else

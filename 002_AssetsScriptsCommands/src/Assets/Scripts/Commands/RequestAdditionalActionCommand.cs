@@ -43,9 +43,7 @@ namespace Assets.Scripts.Commands
                         .Fail(
                             (s) =>
                                 {
-                                    // A server failure rejects the promise without an exception.
-                                    // Callers must handle a rejection that carries no cause.
-                                    promise.Reject();
+                                    promise.Reject(s);
                                 });
                 }
                 else

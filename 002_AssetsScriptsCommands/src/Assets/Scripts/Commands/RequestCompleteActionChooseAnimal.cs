@@ -43,8 +43,7 @@ namespace Assets.Scripts.Commands
                         .Fail(
                             (s) =>
                                 {
-                                    // Rejected with no exception when the hub call fails.
-                                    promise.Reject();
+                                    promise.Reject(s);
                                 });
                 }
                 else

@@ -41,9 +41,7 @@ namespace Assets.Scripts.Commands
                         .Fail(
                             (s) =>
                                 {
-                                    // A failed hub call rejects without an exception, so callers
-                                    // see no cause.
-                                    promise.Reject();
+                                    promise.Reject(s);
                                 });
                 }
                 else

@@ -42,9 +42,7 @@ namespace Assets.Scripts.Commands
                         .Fail(
                             (s) =>
                                 {
-                                    // The rejection carries no exception when the hub reports
-                                    // failure.
-                                    promise.Reject();
+                                    promise.Reject(s);
                                 });
                 }
                 else

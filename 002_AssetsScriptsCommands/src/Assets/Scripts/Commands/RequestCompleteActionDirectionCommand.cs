@@ -41,8 +41,7 @@ namespace Assets.Scripts.Commands
                         .Fail(
                             (s) =>
                                 {
-                                    // A hub failure rejects with no exception attached.
-                                    promise.Reject();
+                                    promise.Reject(s);
                                 });
                 }
                 else

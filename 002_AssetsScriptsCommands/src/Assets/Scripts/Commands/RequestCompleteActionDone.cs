@@ -40,8 +40,7 @@ namespace Assets.Scripts.Commands
                         .Fail(
                             (s) =>
                                 {
-                                    // A server failure rejects without an exception.
-                                    promise.Reject();
+                                    promise.Reject(s);
                                 });
                 }
                 else

@@ -42,8 +42,7 @@ namespace Assets.Scripts.Commands
                         .Fail(
                             (s) =>
                                 {
-                                    // The rejection has no exception when the hub call fails.
-                                    promise.Reject();
+                                    promise.Reject(s);
                                 });
                 }
                 else

@@ -43,8 +43,7 @@ namespace Assets.Scripts.Commands
                         .Fail(
                             (s) =>
                                 {
-                                    // A hub failure rejects without an exception.
-                                    promise.Reject();
+                                    promise.Reject(s);
                                 });
                 }
                 else

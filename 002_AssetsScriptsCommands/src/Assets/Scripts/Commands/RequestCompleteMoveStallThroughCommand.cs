@@ -43,8 +43,7 @@ namespace Assets.Scripts.Commands
                         .Fail(
                             (s) =>
                                 {
-                                    // A hub failure rejects with no exception.
-                                    promise.Reject();
+                                    promise.Reject(s);
                                 });
                 }
                 else
