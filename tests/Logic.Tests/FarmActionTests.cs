@@ -518,13 +518,13 @@ namespace Logic.Tests
             FarmField home = one.Farm.FarmFields[one.Farm.Buildings[BuildingType.Wohnhuette]];
             home.TopNeighbour(one.Farm).TopNeighbour(one.Farm).Building = BuildingType.Stall;
             game.ActionFields[ActionFieldType.Erweitern].OccupiedBy = game.PlayerTwoID;
+            log.Clear();
             new ABVHannoAI().DoPlaceWorker(game, one, mm);
-            Assert.NotEqual(ActionFieldType.Erweitern, log.Last("RequestPlaceWorker")[1]);
+            Assert.Equal(ActionFieldType.Holz3, log.Last("RequestPlaceWorker")[1]);
 
             game = TestGames.Started(out log, out mm);
             one = game.One();
             one.ActionsLeft = 1;
-            one.Farm.RessourcePool.Ressources.Keys.ToList().ForEach(r => one.Farm.RessourcePool.Ressources[r] = 0);
             one.Farm.RessourcePool.Animals[AnimalType.Sheep] = 1;
             PlaceAnimal(game, one.Id, AnimalType.Sheep, one.Farm.Buildings[BuildingType.Wohnhuette], 1, mm);
             one.Farm.PlacedAnimals[AnimalType.Cow] = 2;

@@ -1217,9 +1217,9 @@ namespace garvoVo.Logic.ABV.Controllers
                 throw new Exception("Animaltype " + animalType + " is not present in the farmfield capacities");
 
             // A field can hold a concrete animal count or an Any slot. For a concrete type,
-            // present (none yet, if the field holds none) plus amount must stay within capacity.
-            // For Any, the field is empty and its Any capacity is the room.
-            if ((field.AnimalCapacities.ContainsKey(animalType) && (field.CurrentAnimalsPresent.ContainsKey(animalType) ? field.CurrentAnimalsPresent[animalType] : 0) + amount > field.AnimalCapacities[animalType]) ||
+            // its unused room (all of it while the field holds none) must take amount. For Any,
+            // the field is empty and its Any capacity is the room.
+            if ((field.AnimalCapacities.ContainsKey(animalType) && field.UnusedFieldAnimalCapacity(animalType) < amount) ||
                 (field.AnimalCapacities.ContainsKey(AnimalType.Any) && field.AnimalCapacities[AnimalType.Any] < amount))
                 throw new Exception("No more place on this field to place " + amount + " animals");
 
