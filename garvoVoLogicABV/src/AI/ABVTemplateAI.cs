@@ -82,79 +82,79 @@ namespace garvoVo.Logic.ABV.AI
             placinganimals = false;
             goforexpansions = false;
 
-            string[] steps = template.Split(';');
+            string[] steps = template.Split(ActionDelimiter);
             foreach (string step in steps)
             {
                 string[] element = step.Split('_');
                 switch (element[0])
                 {
                     case "Expansion":
-                        AIRowGoal goal = new AIRowGoal();
+                        AIRowGoal rowGoal = new AIRowGoal();
                         if (element[1] == "l")
-                            goal.Direction = BorderDirection.Left;
+                            rowGoal.Direction = BorderDirection.Left;
                         else if (element[1] == "r")
-                            goal.Direction = BorderDirection.Right;
+                            rowGoal.Direction = BorderDirection.Right;
                         else
                             throw new Exception("Direction for Row goal not recognized");
 
-                        Goals.Add(goal);
+                        Goals.Add(rowGoal);
                         goforexpansions = true;
                         break;
                     case "Structure":
                         string[] pos = element[1].Split(',');
-                        AIBuildingGoal goal2 = new AIBuildingGoal();
-                        goal2.XPosition = Int32.Parse(pos[0]);
-                        goal2.YPosition = Int32.Parse(pos[1]);
-                        goal2.BuildingType = (BuildingType)Enum.Parse(typeof(BuildingType), pos[2]);
-                        Goals.Add(goal2);
+                        AIBuildingGoal structureGoal = new AIBuildingGoal();
+                        structureGoal.XPosition = Int32.Parse(pos[0]);
+                        structureGoal.YPosition = Int32.Parse(pos[1]);
+                        structureGoal.BuildingType = (BuildingType)Enum.Parse(typeof(BuildingType), pos[2]);
+                        Goals.Add(structureGoal);
                         break;
                     case "Border":
-                        string[] positions = element[1].Split('/');
-                        AIBorderGoal goal3 = new AIBorderGoal();
+                        string[] borderPositions = element[1].Split('/');
+                        AIBorderGoal borderGoal = new AIBorderGoal();
 
-                        foreach (string position in positions)
+                        foreach (string position in borderPositions)
                         {
-                            string[] pos2 = position.Split(',');
-                            BorderPosition pos3 = new BorderPosition();
-                            pos3.FieldPosX = Int32.Parse(pos2[0]);
-                            pos3.FieldPosY = Int32.Parse(pos2[1]);
+                            string[] coordinates = position.Split(',');
+                            BorderPosition borderPosition = new BorderPosition();
+                            borderPosition.FieldPosX = Int32.Parse(coordinates[0]);
+                            borderPosition.FieldPosY = Int32.Parse(coordinates[1]);
                             // An unknown side letter leaves the default direction in place without
                             // raising an error.
-                            switch (pos2[2])
+                            switch (coordinates[2])
                             {
                                 case "t":
-                                    pos3.BorderDirection = BorderDirection.Top;
+                                    borderPosition.BorderDirection = BorderDirection.Top;
                                     break;
                                 case "b":
-                                    pos3.BorderDirection = BorderDirection.Bottom;
+                                    borderPosition.BorderDirection = BorderDirection.Bottom;
                                     break;
                                 case "l":
-                                    pos3.BorderDirection = BorderDirection.Left;
+                                    borderPosition.BorderDirection = BorderDirection.Left;
                                     break;
                                 case "r":
-                                    pos3.BorderDirection = BorderDirection.Right;
+                                    borderPosition.BorderDirection = BorderDirection.Right;
                                     break;
                             }
 
-                            goal3.BorderPositions.Add(pos3);
+                            borderGoal.BorderPositions.Add(borderPosition);
                         }
-                        goal3.Amount = goal3.BorderPositions.Count;
-                        Goals.Add(goal3);
+                        borderGoal.Amount = borderGoal.BorderPositions.Count;
+                        Goals.Add(borderGoal);
                         break;
                     case "Trog":
-                        string[] positions2 = element[1].Split('/');
-                        AIThroughGoal goal4 = new AIThroughGoal();
+                        string[] troughPositions = element[1].Split('/');
+                        AIThroughGoal troughGoal = new AIThroughGoal();
 
-                        foreach (string position in positions2)
+                        foreach (string position in troughPositions)
                         {
-                            string[] pos2 = position.Split(',');
-                            BorderPosition pos3 = new BorderPosition();
-                            pos3.FieldPosX = Int32.Parse(pos2[0]);
-                            pos3.FieldPosY = Int32.Parse(pos2[1]);
-                            goal4.Positions.Add(pos3);
+                            string[] coordinates = position.Split(',');
+                            BorderPosition troughPosition = new BorderPosition();
+                            troughPosition.FieldPosX = Int32.Parse(coordinates[0]);
+                            troughPosition.FieldPosY = Int32.Parse(coordinates[1]);
+                            troughGoal.Positions.Add(troughPosition);
                         }
-                        goal4.Amount = goal4.Positions.Count;
-                        Goals.Add(goal4);
+                        troughGoal.Amount = troughGoal.Positions.Count;
+                        Goals.Add(troughGoal);
                         break;
                 }
             }
@@ -484,8 +484,7 @@ namespace garvoVo.Logic.ABV.AI
             {
                 // While a goal is short of this resource, the full gained amount earns the missing
                 // resources bonus, even past the shortfall.
-                int count = amount;
-                points += count * missingRessourcesMultiplicatorValue;
+                points += amount * missingRessourcesMultiplicatorValue;
             }
             return points;
         }
@@ -1354,8 +1353,8 @@ namespace garvoVo.Logic.ABV.AI
                     break;
                 case ABVAIGoalType.Throughs:
                     AIThroughGoal throughgoal = (AIThroughGoal)firstressourcegoal;
-                    // Same trough cost as line 1119: the first trough is free and each further one
-                    // costs 3 wood.
+                    // Same trough cost as in DoPlaceWorker: the first trough is free and each further
+                    // one costs 3 wood.
                     requiredwood = (throughgoal.Amount - 1) * 3;
                     break;
             }
@@ -1395,10 +1394,9 @@ namespace garvoVo.Logic.ABV.AI
 
         private bool OptimizeAnimals(Game game, Player player, IABVMessageManager messageManager)
         {
-            Dictionary<AnimalType, int>.KeyCollection placedanimals = player.Farm.PlacedAnimals.Keys;
             Dictionary<AnimalType, int> toplace = PlayerController.GetUnplacedAnimals(player);
             bool needfreespot = false;
-            foreach (AnimalType type in placedanimals)
+            foreach (AnimalType type in player.Farm.PlacedAnimals.Keys)
             {
                 int spaceto = 0;
                 // spacefrom begins at int.MaxValue so that the first almost-full field or pasture
@@ -1484,8 +1482,7 @@ namespace garvoVo.Logic.ABV.AI
                     return true;
                 }
                 //Optimize pastures
-                Dictionary<int, int>.KeyCollection pastures = pastureoccupation.Keys;
-                foreach (int pastureid in pastures)
+                foreach (int pastureid in pastureoccupation.Keys)
                 {
                     // Pastures follow the same rule as single fields, comparing the summed free
                     // space with the summed occupancy. specialcase marks that fromid now holds a
@@ -1546,8 +1543,8 @@ namespace garvoVo.Logic.ABV.AI
             else
                 currentgoals = game.Player2AIGoals;
 
-            PlaceBuildingAction goal = (PlaceBuildingAction)game.PlayerRoundDescriptions[player.Id].ActionToComplete;
-            AIBuildingGoal buildingGoal = currentgoals.FirstOrDefault(g => g.GoalType == ABVAIGoalType.Building && ((AIBuildingGoal)g).BuildingType == goal.BuildingType) as AIBuildingGoal;
+            PlaceBuildingAction action = (PlaceBuildingAction)game.PlayerRoundDescriptions[player.Id].ActionToComplete;
+            AIBuildingGoal buildingGoal = currentgoals.FirstOrDefault(g => g.GoalType == ABVAIGoalType.Building && ((AIBuildingGoal)g).BuildingType == action.BuildingType) as AIBuildingGoal;
             if (buildingGoal != null || (currentgoals.Count > 0 && currentgoals[0].GoalType == ABVAIGoalType.Building))
             {
                 if (buildingGoal == null)
@@ -1722,7 +1719,7 @@ namespace garvoVo.Logic.ABV.AI
                         if (field == null)
                         {
                             // A position that cannot be reached is counted as handled, so a goal
-                            // holding such a position can still be removed at line 1626.
+                            // holding such a position can still be removed below.
                             addedfields++;
                             didit = false;
                             break;
@@ -2022,15 +2019,15 @@ namespace garvoVo.Logic.ABV.AI
 
         public virtual void DoPlayerEarnChosenAnimal(Game game, Player player, List<AnimalType> animalTypes, IABVMessageManager messageManager)
         {
-            int mostanimal = int.MaxValue;
+            int fewestanimals = int.MaxValue;
             AnimalType targettype = AnimalType.None;
             foreach (AnimalType type in animalTypes)
             {
                 // Picks the kind the AI owns fewest of, but at least one, since that helps toward
                 // a pair. It falls back to the first offered kind.
-                if (player.Farm.RessourcePool.Animals[type] < mostanimal && player.Farm.RessourcePool.Animals[type] != 0)
+                if (player.Farm.RessourcePool.Animals[type] < fewestanimals && player.Farm.RessourcePool.Animals[type] != 0)
                 {
-                    mostanimal = player.Farm.RessourcePool.Animals[type];
+                    fewestanimals = player.Farm.RessourcePool.Animals[type];
                     targettype = type;
                 }
             }
