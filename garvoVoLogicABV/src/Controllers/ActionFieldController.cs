@@ -52,7 +52,7 @@ namespace garvoVo.Logic.ABV.Controllers
                 case ActionFieldType.Zaeune:
                     PlaceBorderAction fences = new PlaceBorderAction() { PayDictionary = { { RessourceType.Wood, 1 } }, Repeatable = true };
                     fences.Preconditions.Add(new FreeBorderSpacePrecondition());
-                    fences.Preconditions.Add(new HasRessourcesPrecondition() { Ressources = { { RessourceType.Wood, 1 } } });
+                    fences.Preconditions.Add(new HasRessourcesPrecondition() { Ressources = fences.PayDictionary });
                     return new List<IAction>() { fences };
                 case ActionFieldType.Mauern:
                     PlaceBorderAction walls = new PlaceBorderAction() { FreeAmount = 2, PayDictionary = { { RessourceType.Stone, 2 } } };

@@ -69,7 +69,7 @@ namespace garvoVo.Logic.ABV.Controllers
                 case BuildingType.Kehlhof:
                     building = Create(type, 3, 2, Cost(wood: 2, reed: 2));
                     PayChosenAnimalAction trade = new PayChosenAnimalAction() { Kinds = 2 };
-                    trade.Preconditions.Add(new HasAnimalsPrecondition() { Kinds = 2 });
+                    trade.Preconditions.Add(new HasAnimalsPrecondition() { Kinds = trade.Kinds });
                     building.BeforeReproduction1Actions.Add(new OptionalAction()
                     {
                         LocaCode = "OptionalKehlhof",

@@ -28,15 +28,14 @@ namespace garvoVo.Logic.ABV.Controllers
 
         public Model.Game CreateNewGame(CustomGameDescription gameDescription)
         {
-            CustomGameDescription gameDesc = gameDescription;
-            var additionalData = (ABVAdditionalGameData)gameDesc.AdditionalGameData;
+            var additionalData = (ABVAdditionalGameData)gameDescription.AdditionalGameData;
             // Player one is the first of the sorted pairs and player two the last. This assumes
             // exactly two players.
             PlayerIdNamePic player1 = gameDescription.SortedPlayerNamePairs.First();
             PlayerIdNamePic player2 = gameDescription.SortedPlayerNamePairs.Last();
-            Game game = CreateNewGame(gameDesc.GameType,player1.Name, player2.Name,
-                                   player1.Id, player2.Id, gameDesc.GameId,
-                                   gameDesc.TurnTimeInMinutes, additionalData.FarmFieldExpansions,
+            Game game = CreateNewGame(gameDescription.GameType,player1.Name, player2.Name,
+                                   player1.Id, player2.Id, gameDescription.GameId,
+                                   gameDescription.TurnTimeInMinutes, additionalData.FarmFieldExpansions,
                                    additionalData.StallStallungen, additionalData.FutterTrogCount,
                                    additionalData.RoundAmount, additionalData.WorkersAmount, additionalData.SelectedBuildings);
 

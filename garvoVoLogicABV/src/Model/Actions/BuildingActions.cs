@@ -263,8 +263,8 @@ namespace garvoVo.Logic.ABV.Model.Actions
         public override void Execute(Game game, Player player, IABVMessageManager messageManager)
         {
             Dictionary<int, Dictionary<AnimalType, int>> changed = new Dictionary<int, Dictionary<AnimalType, int>>();
-            FarmField building = player.Farm.FarmFields[player.Farm.Buildings[BuildingType]];
-            foreach (FarmField field in building.Neighbours(player.Farm).Where(f => f.Building == BuildingType.None && f.PastureId == -1 && !f.FutterTrog))
+            FarmField buildingField = player.Farm.FarmFields[player.Farm.Buildings[BuildingType]];
+            foreach (FarmField field in buildingField.Neighbours(player.Farm).Where(f => f.Building == BuildingType.None && f.PastureId == -1 && !f.FutterTrog))
             {
                 FarmController.CalculateOpenFieldCapacity(player.Farm, field.Id);
                 changed[field.Id] = new Dictionary<AnimalType, int>(field.AnimalCapacities);
