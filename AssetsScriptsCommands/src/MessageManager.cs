@@ -282,12 +282,11 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
     }
     protected override void SetSpecificGameReferences()
     {
-        // The assembly holding the message types is located through one known message type.
-        // Message types defined in a different assembly would not be covered by this lookup.
-        var instText = typeof(RequestCompleteActionChooseAnimalMessage).Assembly;
         garvoVoIdentityManager.Instance.SetGamePrefix("abv");
         GameHub = new garvoVoGameABVHub();
-        SRManager._.SetConnection<garvoVoGameABVHub>(instText, "abv", GameHub);
+        // The assembly holding the message types is located through one known message type.
+        // Message types defined in a different assembly would not be covered by this lookup.
+        SRManager._.SetConnection<garvoVoGameABVHub>(typeof(RequestCompleteActionChooseAnimalMessage).Assembly, "abv", GameHub);
         BaseManagerHolder.OnlinePlayManager = OnlinePlayManager.Instance;
     }
     public override void DisplayEndGameBecauseOfDueTime(int winnerid, Guid gameid, bool priority)
@@ -311,8 +310,7 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
             if (priority == true)
             {
                 // Both branches build the same command with regularwin and surrender set to false,
-                // and both go through TryDisplay. In the shown code, priority therefore has no
-                // effect on this call.
+                // and both go through TryDisplay, so priority has no effect on this call.
                 TryDisplay(new DisplayEndGameCommand(player1ScoreDetail, player2ScoreDetail,
                 game.Players[game.PlayerOneID].Score, game.Players[game.PlayerTwoID].Score, winnerguid
                 , false, false));

@@ -13,14 +13,14 @@ namespace Assets.Scripts.Commands
         private Guid playerId;
         private int fromId;
         private int toId;
-        private bool answer;
+        private bool isThrough;
 
-        public DisplayMoveStallThroughCommand(Guid playerId, int fromId, int toId, bool answer)
+        public DisplayMoveStallThroughCommand(Guid playerId, int fromId, int toId, bool isThrough)
         {
             this.playerId = playerId;
             this.fromId = fromId;
             this.toId = toId;
-            this.answer = answer;
+            this.isThrough = isThrough;
         }
 
         public Promise<Exception> Execute()
@@ -29,7 +29,7 @@ namespace Assets.Scripts.Commands
             try
             {
                 var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data;
-                Debug.Log(game.Players[playerId].Name + " moves a " + (answer ? "trough" : "stall") + " from field " + fromId + " to field " + toId);
+                Debug.Log(game.Players[playerId].Name + " moves a " + (isThrough ? "trough" : "stall") + " from field " + fromId + " to field " + toId);
                 def.Resolve();
             }
             catch (Exception e)

@@ -50,10 +50,10 @@ namespace Assets.Scripts.Commands
                 {
                     // AI slot 0 belongs to PlayerOneID. Every other id, including one matching
                     // neither player, maps to slot 1.
-                    var ai = data.Data.PlayerOneID == playerId ? 0 : 1;
+                    var index = data.Data.PlayerOneID == playerId ? 0 : 1;
                     // Players[playerId] throws if the id is not in the game. The catch below turns
                     // that into a rejection.
-                    AIHolder.Instance.SelectedAI(ai).AI.DoUpgradeStall(MainGameHolder.Instance.GetCurrentGameData().Data, MainGameHolder.Instance.GetCurrentGameData().Data.Players[playerId], MessageManager.Instance);
+                    AIHolder.Instance.SelectedAI(index).AI.DoUpgradeStall(MainGameHolder.Instance.GetCurrentGameData().Data, MainGameHolder.Instance.GetCurrentGameData().Data.Players[playerId], MessageManager.Instance);
                     promise.Resolve();
                 }
                 else

@@ -35,9 +35,9 @@ namespace Assets.Scripts.Commands
                 if (data.IsLocal && data.AiPlayers.Contains(playerId) || AIHolder.Instance.AlwaysAI && data.LocalPlayers.Contains(playerId))
                 {
                     // Slot 0 is player one. Any other id falls to slot 1.
-                    var ai = data.Data.PlayerOneID == playerId ? 0 : 1;
+                    var index = data.Data.PlayerOneID == playerId ? 0 : 1;
                     // buildingType is not passed to the AI. Only the screen path uses it.
-                    AIHolder.Instance.SelectedAI(ai).AI.DoUpgradeWohnhuette(MainGameHolder.Instance.GetCurrentGameData().Data, MainGameHolder.Instance.GetCurrentGameData().Data.Players[playerId], MessageManager.Instance);
+                    AIHolder.Instance.SelectedAI(index).AI.DoUpgradeWohnhuette(MainGameHolder.Instance.GetCurrentGameData().Data, MainGameHolder.Instance.GetCurrentGameData().Data.Players[playerId], MessageManager.Instance);
                     // The AI call runs synchronously, so the promise resolves as soon as it
                     // returns.
                     promise.Resolve();

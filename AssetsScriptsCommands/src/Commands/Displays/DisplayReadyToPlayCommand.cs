@@ -15,7 +15,7 @@ namespace Assets.Scripts.Commands.Displays
 
         protected override void AdditionalSetup()
         {
-            ((MenuManager)(object)zfMonoBehaviourSingleton<MenuScreenManagerBase<Game, Player, Statistics>>.Instance).AdditionalBackgrounds.SetActive(false);
+            ((MenuManager)zfMonoBehaviourSingleton<MenuScreenManagerBase<Game, Player, Statistics>>.Instance).AdditionalBackgrounds.SetActive(false);
             MainGameScreenManager.Instance.AdditionalCanvas.SetActive(true);
         }
     }

@@ -17,7 +17,7 @@ namespace Assets.Scripts.Commands.Displays
 
         protected override void AdditonalSetup()
         {
-            ((MenuManager)(object)zfMonoBehaviourSingleton<MenuScreenManagerBase<Game, Player, Statistics>>.Instance).AdditionalBackgrounds.SetActive(false);
+            ((MenuManager)zfMonoBehaviourSingleton<MenuScreenManagerBase<Game, Player, Statistics>>.Instance).AdditionalBackgrounds.SetActive(false);
             MainGameScreenManager.Instance.AdditionalCanvas.SetActive(true);
         }
 
