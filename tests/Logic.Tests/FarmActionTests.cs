@@ -39,7 +39,7 @@ namespace Logic.Tests
 
         private static IAction Pending(Game game) => game.PlayerRoundDescriptions[game.CurrentPlayer].ActionToComplete;
 
-        /// <summary>Ends the current player's action and lets the other one take wood.</summary>
+        /// <summary>Ends the current player's action and lets the other one take the goods of the first free goods field.</summary>
         private static void Pass(Game game, IABVMessageManager mm)
         {
             EndAction(game, game.CurrentPlayer, mm);

@@ -31,7 +31,7 @@ namespace Logic.Tests
         public static MessageLog Create(out IABVMessageManager manager)
         {
             manager = DispatchProxy.Create<IABVMessageManager, MessageLog>();
-            return (MessageLog)(object)manager;
+            return (MessageLog)manager;
         }
 
         public int Count(string name) => Calls.Count(c => c.Name == name);
