@@ -32,9 +32,8 @@ namespace Assets.Scripts.Commands
                 }
                 else if (game.LocalPlayers.Contains(playerId))
                 {
-                    var p = game.Data.Players[playerId];
                     // The offered resources are fixed in this order: stone, wood, iron.
-                    RessourceChoiceManager._.Init(p, new List<RessourceType>() { RessourceType.Stone, RessourceType.Wood, RessourceType.Iron });
+                    RessourceChoiceManager._.Init(game.Data.Players[playerId], new List<RessourceType>() { RessourceType.Stone, RessourceType.Wood, RessourceType.Iron });
                 }
 
                 def.Resolve();
